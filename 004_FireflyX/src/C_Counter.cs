@@ -1,0 +1,42 @@
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using Firefly;
+using Firefly.Property;
+
+namespace Firefly_X{
+    /// <summary>
+    /// Each counter call gets its own double global, numbered in call order.
+    /// </summary>
+    public class C_Counter :C_codefunction{
+        int counter = 0;
+        public C_Counter() {
+        }
+        public override void Initialize(){
+            base.Initialize();
+            counter = 0;
+        }
+        public override void WriteGlobalVariables(ref string _c){
+            _c = _c + "\r\n";
+            for(int i=0; i<counter; ++i){
+                _c = _c + "double Counter_" + i + " = 0.0;\r\n";
+            }
+        }
+        public override void StartFunctionCall(ref string _c, params object[] _p){
+            base.StartFunctionCall(ref _c, _p);
+            counter++;
+        }
+        public override void EndFunctionCall(ref string _c){
+            // The counter was incremented at the start, so counter - 1 names this call's global.
+            string counter1 = (counter - 1) + "";
+            _c = _c + ", &Counter_" + counter1;
+            base.EndFunctionCall(ref _c);
+        }
+        public override void InitializeGlobalVariables(ref string _c) {
+            for (int i = 0; i < counter; ++i) {
+                // Zeroed again in setup, even though the declaration also sets 0.0.
+                _c = _c + "  Counter_" + i + " = 0.0;\r\n";
+            }
+        }
+    }
+
+}

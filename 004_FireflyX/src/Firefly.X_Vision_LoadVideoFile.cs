@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using Rhino;
+using Rhino.Geometry;
+using Rhino.Runtime;
+using System.Drawing;
+using System.Web.Script.Serialization;
+
+
+using Firefly_Bridge;
+
+using C_talvino_media;
+
+
+namespace Firefly_X
+{
+    /// <summary>
+    /// Starts a video file through the media library when Start is true; this method writes nothing
+    /// to the Bmp output.
+    /// </summary>
+    public class Load_Video_File : GH_Component
+    {
+
+        private Firefly_Bitmap theBitmap = new Firefly_Bitmap();
+
+
+        public Load_Video_File()
+            : base("Load Video File", "Load Video",
+                "Load a video file.",
+                "Firefly", "Vision")
+        {
+        }
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            
+            pManager.AddTextParameter("File Path", "P", "File Path to Video File", GH_ParamAccess.item);
+            pManager.AddBooleanParameter("Start Video", "S", "Start/Stop Video File", GH_ParamAccess.item, false);
+        }
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.AddGenericParameter("Video Bitmap", "Bmp", "Video Bitmap", GH_ParamAccess.item);
+        }
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            string thePath = null;
+            bool StartVideo = false;
+         
+            // Nothing happens unless both the path and the Start flag arrive.
+            if (DA.GetData(0,ref thePath) && DA.GetData(1,ref StartVideo))
+            {
+                // Every solve with Start true calls StartVideoFile again, while a false Start
+                // makes no call at all.
+                if(StartVideo)
+                    MediaIO.VideoIn.StartVideoFile(thePath);
+            }
+        }
+        public override Guid ComponentGuid
+        {
+            get { return new Guid("{beb630cf-dd36-4a7f-9507-fc7636631999}"); }
+        }
+        public override GH_Exposure Exposure
+        {
+            get
+            {
+                return GH_Exposure.hidden;
+            }
+        }
+
+
+
+
+    }
+}
