@@ -109,7 +109,7 @@ public class Bitmap_Layers_Param : Param_GenericObject
         alphaHeader.Text = "Opacity:";
         alphaHeader.Font = GH_FontServer.StandardItalic;
         iMenu.Items.Add(alphaHeader);
-        Menu_AppendTextItem(iMenu, this.Opacity.ToString(), MenuSingleIntegerValueKeyDown, Menu_SingleGenericValueTextChanged, true);
+        Menu_AppendTextItem(iMenu, this.Opacity.ToString(), MenuSingleIntegerValueKeyDown, MenuSingleIntegerValueTextChanged, true);
     }
 
     private void MenuSingleIntegerValueTextChanged(GH_MenuTextBox sender, string text)

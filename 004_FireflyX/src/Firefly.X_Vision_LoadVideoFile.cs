@@ -13,6 +13,7 @@ using System.Web.Script.Serialization;
 using Firefly_Bridge;
 
 using C_talvino_media;
+using MediaIO = C_talvino_media.MediaIO;
 
 
 namespace Firefly_X

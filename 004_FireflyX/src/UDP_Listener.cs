@@ -1,5 +1,6 @@
 using System;
 using Grasshopper.Kernel;
+using Grasshopper;
 using Grasshopper.Kernel.Types;
 using System.Net;
 using System.Net.Sockets;
