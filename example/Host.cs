@@ -236,6 +236,17 @@ namespace Example
       GH_Keyboard.SetKeyState((Keys)Enum.Parse(typeof(Keys), key, true), down);
     }
 
+    /// <summary>Adds an input at an index of a component with variable inputs, as the host's + button does.</summary>
+    public void Insert(string name, int index)
+    {
+      IGH_Component component = (IGH_Component)m_objects[name];
+      IGH_VariableParameterComponent variable = (IGH_VariableParameterComponent)component;
+      if (!variable.CanInsertParameter(GH_ParameterSide.Input, index)) throw new ArgumentException("No input can go at " + index);
+      component.Params.RegisterInputParam(variable.CreateParameter(GH_ParameterSide.Input, index), index);
+      variable.VariableParameterMaintenance();
+      component.Params.OnParametersChanged();
+    }
+
     /// <summary>Adds a point to the CAD document; $VAR then stands for its id.</summary>
     public Guid Point(string variable, string location, bool selected)
     {
@@ -267,6 +278,7 @@ namespace Example
         case "drag": Drag(w[1], f(2), f(3), f(4), f(5)); break;
         case "menu": Menu(w[1], tail); break;
         case "key": Key(w[1], w[2] == "down"); break;
+        case "insert": Insert(w[1], int.Parse(w[2])); break;
         case "point": Point(w[1], w[2], w.Length > 3 && w[3] == "selected"); break;
         default: throw new ArgumentException("Unknown command: " + line);
       }

@@ -92,7 +92,7 @@ namespace Firefly_X
                                 theBitmap.pixels[x, y].gy = tmpBitmap.pixels[x + sx, y + sy].gy;
                                 theBitmap.pixels[x, y].mx = tmpBitmap.pixels[x + sx, y + sy].mx;
                                 theBitmap.pixels[x, y].my = tmpBitmap.pixels[x + sx, y + sy].my;
-                                theBitmap.pixels[x, y].R = tmpBitmap.pixels[x + sx, y + sy].R;
+                                theBitmap.pixels[x, y].dp = tmpBitmap.pixels[x + sx, y + sy].dp;
                                 theBitmap.pixels[x, y].V = tmpBitmap.pixels[x + sx, y + sy].V;
                                 theBitmap.pixels[x, y].V0 = tmpBitmap.pixels[x + sx, y + sy].V0;
                             }
