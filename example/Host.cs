@@ -192,8 +192,7 @@ namespace Example
       IGH_Attributes a = m_objects[name].Attributes;
       PointF p1 = At(a, x1, y1), p2 = At(a, x2, y2);
       m_canvas.MouseDown(a, p1, MouseButtons.Left);
-      for (int i = 1; i <= 10; i++)
-        m_canvas.MouseMove(a, new PointF(p1.X + (p2.X - p1.X) * i / 10, p1.Y + (p2.Y - p1.Y) * i / 10), MouseButtons.Left);
+      m_canvas.MouseMove(a, p2, MouseButtons.Left);
       m_canvas.MouseUp(a, p2, MouseButtons.Left);
     }
 

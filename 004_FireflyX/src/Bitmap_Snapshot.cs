@@ -121,7 +121,7 @@ namespace Firefly_X
 
                         // Example: directory C:\shots with name my pic.PNG gives
                         // C:\shots\my_pic.PNG.
-                        fullpath = fullpath.EndsWith(@"\") ? fullpath : fullpath + @"\";
+                        fullpath = fullpath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) ? fullpath : fullpath + System.IO.Path.DirectorySeparatorChar.ToString();
 
                         // Only spaces in the base name become underscores; the directory text is
                         // left as given.

@@ -70,6 +70,11 @@ namespace Firefly_X
             pManager.AddGenericParameter("Firefly Bitmap", "B", "Firefly Bitmap", GH_ParamAccess.item);
         }
 
+        public override void CreateAttributes()
+        {
+            m_attributes = new Snapshot_Sequence_Attributes(this);
+        }
+
         /// <summary>
         /// The format comes from m_type, not from the extension in filename.
         /// </summary>
@@ -245,7 +250,7 @@ namespace Firefly_X
                                                             theBitmap.CopyPixelsTo(ref StillImage);
 
                                                         //Input Directory.
-                                                        FileDirectory = FileDirectory.EndsWith(@"\") ? FileDirectory : FileDirectory + @"\";
+                                                        FileDirectory = FileDirectory.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) ? FileDirectory : FileDirectory + System.IO.Path.DirectorySeparatorChar.ToString();
 
                                                         // The extension follows the clamped type, using the
                                                         // same numbering as GetImageFormat.
@@ -267,7 +272,7 @@ namespace Firefly_X
 
                                                             // For F=shot with 25 frames, type 2 and cnt 3, the
                                                             // name ends in shot_02.png.
-                                                            string filename = FileDirectory + "\\" + FileNameInput + auto_enum[cnt - 1] + FileExtension;
+                                                            string filename = FileDirectory + FileNameInput + auto_enum[cnt - 1] + FileExtension;
                                                             SaveBitmap(bmpin, filename);
                                                         }
                                                     }

@@ -202,7 +202,7 @@ namespace Firefly_X
                             else
                                 theBitmap.CopyPixelsTo(ref StillImage);
 
-                            FilePath = FilePath.EndsWith(@"\") ? FilePath : (FilePath + @"\");
+                            FilePath = FilePath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) ? FilePath : (FilePath + System.IO.Path.DirectorySeparatorChar.ToString());
                             string res = ".bmp";
                             if (m_type == (int)iTypes.jpg)
                                 res = ".jpg";
@@ -217,7 +217,7 @@ namespace Firefly_X
                             {
                                 // Example: the fourth of 25 snapshots saved as png gets the name
                                 // ending "FileName_03.png".
-                                String FullFileDir = FilePath + @"\" + FileName + auto_enum[cnt - 1] + res;
+                                String FullFileDir = FilePath + FileName + auto_enum[cnt - 1] + res;
                                 SaveBitmap(this.bmpin, FullFileDir);
                             }
                         }

@@ -158,6 +158,13 @@ namespace Firefly_X
                         Time0 = 0;
                         Time1 = Time0 + dur;
                     }
+                    else if ( t0 > time0 )
+                    {
+                        // Moving right, the end goes first, so Time0 is not held back by the
+                        // old Time1.
+                        Time1 = t1;
+                        Time0 = t0;
+                    }
                     else
                     {
                         Time0 = t0;

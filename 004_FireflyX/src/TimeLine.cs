@@ -36,6 +36,8 @@ namespace Firefly_X
 
         public bool run_state;
 
+        private bool was_running;
+
         public TimeLine() :
             base("Time Line", "Time Line", "Time Line", "Firefly", "Utility")
         {
@@ -106,17 +108,46 @@ namespace Firefly_X
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            // With a 5000 ms cycle, a delta of 1250 gives 0.25. When the cycle has run out, the
-            // start is reset and normalized_time keeps its last value until the next solve.
-            long delta = (Environment.TickCount - start_time);
+            // While paused the play head stays put; on Play it carries on from where it stopped.
+            if (run_state)
+            {
+                if (!was_running)
+                {
+                    start_time = Environment.TickCount - (long)(normalized_time * CycleTime.TotalMilliseconds);
+                }
 
-            if (delta < CycleTime.TotalMilliseconds)
-            {
-                normalized_time = ((double)delta) / CycleTime.TotalMilliseconds;
+                // With a 5000 ms cycle, a delta of 1250 gives 0.25. When the cycle has run out, the
+                // start is reset (or, without repeat, play stops) and normalized_time keeps its last
+                // value until the next solve.
+                long delta = (Environment.TickCount - start_time);
+
+                if (delta < CycleTime.TotalMilliseconds)
+                {
+                    normalized_time = ((double)delta) / CycleTime.TotalMilliseconds;
+                }
+                else if (repeat)
+                {
+                    start_time = Environment.TickCount;
+                }
+                else
+                {
+                    run_state = false;
+                }
             }
-            else
+            was_running = run_state;
+
+            // Each output is true while the play head is inside its event bar.
+            Wave_Builder_Attributes attributes = m_attributes as Wave_Builder_Attributes;
+            double now = normalized_time * CycleTime.TotalSeconds;
+            for (int i = 0; attributes != null && i < Params.Output.Count && i < attributes.Draggables.Count; i++)
             {
-                start_time = Environment.TickCount;
+                DraggableRectResize bar = attributes.Draggables[i] as DraggableRectResize;
+                DA.SetData(i, bar.Time0 <= now && now < bar.Time1);
+            }
+
+            if (run_state)
+            {
+                OnPingDocument().ScheduleSolution(20, ScheduleDelegate);
             }
         }
     }

@@ -23,7 +23,7 @@ namespace Firefly_X
         private Button PlayB, PauseB, RepeatB, AddB, RemoveB;
 
         //Mini Controls
-        List<Draggable> Draggables = new List<Draggable>();
+        internal List<Draggable> Draggables = new List<Draggable>();
         /// <summary>
         /// Keyed by control name. Names must be unique: a repeated name replaces the dictionary
         /// entry, while Draggables would still hold the earlier bar.
@@ -440,8 +440,8 @@ namespace Firefly_X
         {
             Param_String param = new Param_String();
 
-            param.NickName = "E" + index;
-            param.Name = "Timeline Event" + index;
+            param.NickName = "E" + (index + 1);
+            param.Name = "Timeline Event" + (index + 1);
             param.Description = "Timeline Event";
             param.Access = GH_ParamAccess.item;
             param.MutableNickName = true;
@@ -455,8 +455,21 @@ namespace Firefly_X
 
         public bool DestroyParameter(GH_ParameterSide side, int index)
         {
-
+            TimeLine_Component.Params.UnregisterOutputParameter(TimeLine_Component.Params.Output[index]);
+            ExpireLayout();
             return true;
+        }
+
+        /// <summary>
+        /// Removes the last event bar and its output. The first one stays, since Add_Rectangle_Event
+        /// places a new bar below the last.
+        /// </summary>
+        public void Unregister_Event()
+        {
+            int last = Draggables.Count - 1;
+            if (last < 1) return;
+            RemoveDraggable(Draggables[last] as DraggableRectResize);
+            DestroyParameter(GH_ParameterSide.Output, last);
         }
         #endregion
 

@@ -223,7 +223,7 @@ namespace Firefly_X
 
         public void UpdateState(ButtonType _type)
         {
-            // GENERIC, ADD_DOT and REMOVE change nothing here.
+            // GENERIC and ADD_DOT change nothing here.
             if (_type == ButtonType.PLAY)
             {
                 comp.TimeLine_Component.run_state = true;
@@ -242,6 +242,11 @@ namespace Firefly_X
             else if (_type == ButtonType.ADD_RECTANGLE)
             {
                 Add_Rectangle_Event();
+                return;
+            }
+            else if (_type == ButtonType.REMOVE)
+            {
+                comp.Unregister_Event();
                 return;
             }
         }
