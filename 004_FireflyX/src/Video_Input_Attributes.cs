@@ -188,11 +188,11 @@ namespace Firefly_X
 				// Mannual Change Video status
 				if (comp.Paused)
 				{
-					comp.thevideo.Pause();
+					comp.thevideo?.Pause();
 				}
 				else
 				{					
-					comp.thevideo.Play();
+					comp.thevideo?.Play();
 				}
 				
 				// Expiring the solution makes the component recompute and redraw with the new
