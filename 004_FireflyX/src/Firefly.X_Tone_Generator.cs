@@ -12,6 +12,7 @@ using System.Drawing;
 using Firefly_Bridge;
 
 using C_talvino_media;
+using MediaIO = C_talvino_media.MediaIO;
 
 
 namespace Firefly_X

@@ -24,6 +24,60 @@ namespace C_talvino_media
     public partial class CFFT
     {
         /// <summary>
+        /// Prepares a transform of _size points (a power of two).
+        /// </summary>
+        public unsafe void Init(int _size)
+        {
+            if (_size < 1 || (_size & (_size - 1)) != 0) throw new ArgumentException("The size must be a power of two.");
+            Clear();
+            m_cdata = (mkl_double_complex*)Marshal.AllocHGlobal(_size * sizeof(mkl_double_complex));
+            m_desc = (DFTI_DESCRIPTOR*)Marshal.AllocHGlobal(sizeof(DFTI_DESCRIPTOR));
+            m_desc->rx = _size;
+            m_desc->ry = 1;
+            m_bsize = _size;
+        }
+
+        /// <summary>
+        /// The unscaled forward transform X[k] = sum x[n] e^(-2 pi i k n / N), in place.
+        /// </summary>
+        public unsafe void Forward(double[] _re, double[] _im)
+        {
+            int n = m_bsize;
+            mkl_double_complex* c = m_cdata;
+            // Bit-reversed order, then butterflies of growing length.
+            for (int i = 0, j = 0; i < n; i++)
+            {
+                c[j].real = _re[i];
+                c[j].imag = _im[i];
+                int bit = n >> 1;
+                for (; bit > 0 && (j & bit) != 0; bit >>= 1) j ^= bit;
+                j |= bit;
+            }
+            for (int len = 2; len <= n; len <<= 1)
+            {
+                double a = -2 * Math.PI / len;
+                for (int i = 0; i < n; i += len)
+                {
+                    for (int k = 0; k < len / 2; k++)
+                    {
+                        double wr = Math.Cos(a * k), wi = Math.Sin(a * k);
+                        mkl_double_complex u = c[i + k], v = c[i + k + len / 2];
+                        double tr = v.real * wr - v.imag * wi, ti = v.real * wi + v.imag * wr;
+                        c[i + k].real = u.real + tr;
+                        c[i + k].imag = u.imag + ti;
+                        c[i + k + len / 2].real = u.real - tr;
+                        c[i + k + len / 2].imag = u.imag - ti;
+                    }
+                }
+            }
+            for (int i = 0; i < n; i++)
+            {
+                _re[i] = c[i].real;
+                _im[i] = c[i].imag;
+            }
+        }
+
+        /// <summary>
         /// Frees the buffer and the descriptor; safe to call more than once.
         /// </summary>
         public unsafe void Clear()
