@@ -22,10 +22,9 @@ namespace Firefly_X
     public class IsKeyPressed : GH_Component
     {
         /// <summary>
-        /// GetKeyState from user32 returns the key state as seen by the calling thread.
+        /// GetKeyState returns the key state as the host's keyboard reports it.
         /// </summary>
-        [DllImport("User32.dll")]
-        private static extern short GetKeyState(Keys vKey);
+        private static short GetKeyState(Keys vKey) { return Grasshopper.GUI.GH_Keyboard.GetKeyState(vKey); }
 
         public IsKeyPressed()
             : base("Is Key Pressed", "Pressed",

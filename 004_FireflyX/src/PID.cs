@@ -118,8 +118,9 @@ namespace Firefly_X
                 double errSumAcc = 0;
 
                 var now = DateTime.Now;
-                // Measured with DateTime.Now, so two solves within one clock tick give zero.
-                var dt = (now - lastUpdate).TotalSeconds;
+                // Measured with DateTime.Now since the last solve (0 on the first), so two solves
+                // within one clock tick give zero.
+                var dt = lastUpdate == DateTime.MinValue ? 0 : (now - lastUpdate).TotalSeconds;
 
                 if (m_pv >= pvMin && m_pv <= pvMax)  // Prevent integral windup
                 {

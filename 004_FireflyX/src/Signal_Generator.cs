@@ -17,8 +17,8 @@ using Rhino.Display;
 namespace Firefly_X
 {
     /// <summary>
-    /// Emits a ramp from 0 toward 1 that restarts every T milliseconds and re-solves itself on a
-    /// timer while S is true. The menu handlers keep the wave flags and the speed flags one-hot.
+    /// Emits the chosen wave over the amplitude range A, one period every T milliseconds, and
+    /// re-solves itself on a timer while S is true. The menu handlers keep the wave flags and the speed flags one-hot.
     /// </summary>
     public class Signal_Generator : GH_Component
     {
@@ -270,6 +270,21 @@ namespace Firefly_X
         }
 
 
+        private readonly Random m_random = new Random();
+
+        /// <summary>
+        /// The chosen wave at a phase (0 to 1 of the period), between 0 and 1.
+        /// </summary>
+        public double SignalValue(double phase)
+        {
+            if (Square) return phase < 0.5 ? 1 : 0;
+            if (Triangle) return phase < 0.5 ? 2 * phase : 2 - 2 * phase;
+            if (Sawtooth) return phase;
+            if (RevSawtooth) return 1 - phase;
+            if (Noise) return m_random.NextDouble();
+            return 0.5 + 0.5 * Math.Sin(2 * Math.PI * phase);
+        }
+
         private void ScheduleDelegate(GH_Document doc)
         {
             // Passing false only marks the component expired; the scheduled solution that runs
@@ -341,7 +356,7 @@ namespace Firefly_X
                                 waittime = 0;
                             }
 
-                            DA.SetData(0, _cv);
+                            DA.SetData(0, m_amplitude.T0 + SignalValue(_cv) * m_amplitude.Length);
                             // The loop continues only through this call; once S is false no
                             // further solve is queued.
                             this.OnPingDocument().ScheduleSolution(m_refresh, ScheduleDelegate);

@@ -355,6 +355,14 @@ namespace Firefly_X
 				highlight.Dispose();
 
 
+				// The chosen wave over one period, its amplitude scale on the Y axis.
+				PointF[] wave = new PointF[101];
+				for (int i = 0; i <= 100; i++)
+				{
+					wave[i] = new PointF(InnerRectangle.X + InnerRectangle.Width * i / 100f, InnerRectangle.Bottom - InnerRectangle.Height * (float)comp2.SignalValue(i / 100.0));
+				}
+				graphics.DrawLines(Pens.Black, wave);
+
 				graphics.DrawLine(Pens.Firebrick, TrackerPt.X, TrackerPt.Y, TrackerPt.X, TrackerPt.Y + InnerRectangle.Height);
 
 				// This white fill covers the grid, highlight and marker behind the labels, so it

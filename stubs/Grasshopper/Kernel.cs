@@ -262,6 +262,7 @@ namespace Grasshopper.Kernel
     {
       if (Phase == GH_SolutionPhase.Blank) return;
       Phase = GH_SolutionPhase.Blank;
+      if (m_attributes != null) m_attributes.ExpireLayout();
       ClearRuntimeMessages();
       ClearData();
       foreach (GH_ActiveObject obj in Downstream) obj.Expire();
