@@ -132,6 +132,7 @@ namespace Firefly_X
                 // ToString on it throws.
                 body.Add(phant_json[i].body.ToString());
                 lats.Add(phant_json[i].lat.ToString());
+                longs.Add(phant_json[i].longitude);
                 timestamps.Add(phant_json[i].sent_at.ToString());
             }
 

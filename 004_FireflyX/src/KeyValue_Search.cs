@@ -47,12 +47,12 @@ namespace Firefly_X
                 List<GH_ObjectWrapper> branch = inputs.Branches[a];
                 string key = "";
                 System.Collections.Generic.List<GH_ObjectWrapper> val = new System.Collections.Generic.List<GH_ObjectWrapper>();
-                int branchInputs = branch.Count;
+                int branchInputs = 0;
                 foreach (GH_ObjectWrapper obj in branch)
                 {
                     try
                     {
-                        if (branchInputs == 0)
+                        if (branchInputs++ == 0)
                         {
                             string keyText = obj.Value as string;
                             if (keyText != null)
@@ -67,14 +67,16 @@ namespace Firefly_X
                     }
                 }
 
-                // string.Equals is ordinal and case-sensitive. A criterion whose value is not a
-                // string compares as null and never matches.
+                // A criterion whose value is not a string compares as null and never matches. A
+                // match gives the branch's values.
                 foreach (GH_ObjectWrapper obj in criterion)
                 {
-                    if (key.Equals(obj.Value as string))
-                        results.Add(obj);
+                    if (string.Equals(key, obj.Value as string, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase))
+                        results.AddRange(val);
                 }
             }
+            // Without R only the first matching value is returned.
+            if (!returnAll && results.Count > 1) results.RemoveRange(1, results.Count - 1);
             DA.SetDataList(0, results);
         }
         public override Guid ComponentGuid

@@ -285,7 +285,7 @@ namespace Firefly_X
                                 // little-endian order.
                                 byte[] b = { buffer[j + 7], buffer[j + 6], buffer[j + 5], buffer[j + 4] };
                                 v = System.BitConverter.ToSingle(b, 0);
-                                string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1);
+                                string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1).TrimEnd((char)0);
                                 GotSlider(ssl, v);
                                 break;
                             }
@@ -300,7 +300,7 @@ namespace Firefly_X
                                 byte[] b2 = { buffer[j + 11], buffer[j + 10], buffer[j + 9], buffer[j + 8] };
                                 v1 = System.BitConverter.ToSingle(b, 0);
                                 v2 = System.BitConverter.ToSingle(b2, 0);
-                                string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1);
+                                string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1).TrimEnd((char)0);
                                 GotSlider(ssl, v1, v2, 0);
                                 break;
                             }
@@ -354,7 +354,7 @@ namespace Firefly_X
 
 
 
-                                        string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1);
+                                        string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1).TrimEnd((char)0);
                                         GotSlider(ssl, v1, v2, v3, v4, v5, v6, v7, v8, v9);
                                         break;
                                     }
@@ -380,7 +380,7 @@ namespace Firefly_X
 
 
 
-                                        string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1);
+                                        string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1).TrimEnd((char)0);
                                         GotSlider(ssl, x, y, z, w);
                                         break;
                                     }
@@ -404,7 +404,7 @@ namespace Firefly_X
                                     z = System.BitConverter.ToSingle(b3, 0);
 
 
-                                    string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1);
+                                    string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1).TrimEnd((char)0);
                                     GotSlider(ssl, x, y, z);
                                     break;
                                 }
@@ -424,7 +424,7 @@ namespace Firefly_X
                             int v = 0;
                             byte[] b = { buffer[j + 7], buffer[j + 6], buffer[j + 5], buffer[j + 4] };
                             v = System.BitConverter.ToInt32(b, 0);
-                            string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1);
+                            string ssl = Encoding.ASCII.GetString(buffer, 0, j - 1).TrimEnd((char)0);
                             GotSlider(ssl, v);
                             break;
                         }
@@ -436,9 +436,9 @@ namespace Firefly_X
                             // string
                             if (j + 4 > len) { break; }
                             string s = "";
-                            s = Encoding.ASCII.GetString(buffer, j + 4, len-j - 4);
+                            s = Encoding.ASCII.GetString(buffer, j + 4, len-j - 4).TrimEnd((char)0);
 
-                            string ssl2 = Encoding.ASCII.GetString(buffer, 0, j - 1);
+                            string ssl2 = Encoding.ASCII.GetString(buffer, 0, j - 1).TrimEnd((char)0);
                             GotSlider(ssl2, s);
                             break;
                         }
