@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Example;
 using Xunit;
 
@@ -9,12 +10,31 @@ namespace Tests
   /// <summary>Runs definition lines on the start's host, as a user's definition file does.</summary>
   public static class Definition
   {
-    /// <summary>A file the start's examples use (example/NAME in the checkout).</summary>
-    public static string Example(string name)
+    /// <summary>
+    /// The settings file the Arduino components read, in an application-data folder of the
+    /// tests' own, pointing at the Arduino folder stand-in.
+    /// </summary>
+    static Definition()
+    {
+      string config = Path.Combine(Path.GetTempPath(), "firefly-config");
+      System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+      Directory.CreateDirectory(Path.Combine(config, "Grasshopper", "Libraries"));
+      File.WriteAllText(Path.Combine(config, "Grasshopper", "Libraries", "fireflysettings.xml"),
+        File.ReadAllText(Root("004_FireflyX", "fireflysettings.xml")).Replace("stubs/Arduino", Root("stubs", "Arduino")));
+    }
+
+    /// <summary>A path in the checkout.</summary>
+    public static string Root(params string[] parts)
     {
       string dir = System.AppDomain.CurrentDomain.BaseDirectory;
       while (!File.Exists(Path.Combine(dir, "Firefly.sln"))) dir = Path.GetDirectoryName(dir);
-      return Path.Combine(dir, "example", name);
+      return Path.Combine(new[] { dir }.Concat(parts).ToArray());
+    }
+
+    /// <summary>A file the start's examples use (example/NAME in the checkout).</summary>
+    public static string Example(string name)
+    {
+      return Root("example", name);
     }
 
     public static Host Run(params string[] lines)

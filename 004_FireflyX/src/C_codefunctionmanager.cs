@@ -403,7 +403,7 @@ namespace Firefly_X
             //_________________________________Gate_Majority_________________________________//
              _f = AddNewFunction("Gate_Majority");
              _f.m_functiondesc = "\r\n" + "//Gate_Majority Function: Calculates the majority vote among three booleans." + "\r\n";
-             _f.m_code = _f.m_functiondesc + "boolean Gate_Majority(boolean _v1, boolean _v2, boolean _v3){\r\n  boolean result;\r\n  if ((_v1+_v2+_v3)/3 > 0.5){\r\n    result = true;\r\n  }else{\r\n    result = false;\r\n  }return result;\r\n}\r\n";
+             _f.m_code = _f.m_functiondesc + "boolean Gate_Majority(boolean _v1, boolean _v2, boolean _v3){\r\n  boolean result;\r\n  if ((_v1+_v2+_v3)/3.0 > 0.5){\r\n    result = true;\r\n  }else{\r\n    result = false;\r\n  }return result;\r\n}\r\n";
 
             //_________________________________Gate_Nand_________________________________//
             _f = AddNewFunction("Gate_Nand");
@@ -491,7 +491,7 @@ namespace Firefly_X
             // Ramps linearly from _min to _max over _t ms, holds _max for _d ms, then restarts by
             // setting *_t0 to the current time. Example: _min = 0, _max = 255, _t = 1000 ms, 500
             // ms elapsed gives 127.5. *_t0 must persist between calls.
-            _f.m_code = _f.m_functiondesc +  "double Fader_One_Way(int _min, int _max, unsigned long _t, unsigned long _d, unsigned long *_t0) {\r\n  unsigned long et = millis() - *_t0;\r\n  if (et < _t)\r\n  {\r\n    return (double)(et)*(double)(_max - _min)/(double)_t + _min;\r\n  }\r\n  else if (et >= _t && et < _t + _d)\r\n  {\r\n    return _max;\r\n  }\r\n  else\r\n  {\r\n    *_t0 = millis();\r\n  }\r\n}\r\n";
+            _f.m_code = _f.m_functiondesc +  "double Fader_One_Way(int _min, int _max, unsigned long _t, unsigned long _d, unsigned long *_t0) {\r\n  unsigned long et = millis() - *_t0;\r\n  if (et < _t)\r\n  {\r\n    return (double)(et)*(double)(_max - _min)/(double)_t + _min;\r\n  }\r\n  else if (et >= _t && et < _t + _d)\r\n  {\r\n    return _max;\r\n  }\r\n  else\r\n  {\r\n    *_t0 = millis();\r\n    return _min;\r\n  }\r\n}\r\n";
 
             //_________________________________fade2function_________________________________//
             _f = new C_fade2function();
@@ -501,7 +501,7 @@ namespace Firefly_X
             // Ramps up over _t1 ms, holds _max for _d1 ms, ramps down over _t2 ms, holds _min for
             // _d2 ms, then restarts. Example: _min = 0, _max = 100, _t1 = 1000, _d1 = 500, _t2 =
             // 1000 at 2000 ms elapsed: 500 ms into the fall gives 100 - 50 = 50.
-            _f.m_code = _f.m_functiondesc +  "double Fader_Two_Way(int _min, int _max, unsigned long _t1, unsigned long _t2, unsigned long _d1, unsigned long _d2, unsigned long *_t0) {\r\n  unsigned long et = millis() - *_t0;\r\n  if (et < _t1)\r\n  {\r\n    return (double)(et)*(double)(_max - _min)/(double)_t1 + _min;\r\n  }\r\n  else if (et >= _t1 && et < _t1 + _d1)\r\n  {\r\n    return _max;\r\n  }\r\n  else if (et >= _t1 + _d1 && et < _t1 + _d1 + _t2)\r\n  {\r\n    return _max - ((double)(et -_t1 - _d1)*(double)(_max - _min)/(double)_t2 + _min) + _min;\r\n  }\r\n  else if (et >= _t1 + _d1 + _t2 && et < _t1 + _d1 + _t2 + _d2)\r\n  {\r\n    return _min;\r\n  }\r\n  else\r\n  {\r\n    *_t0 = millis();\r\n  }\r\n}\r\n";
+            _f.m_code = _f.m_functiondesc +  "double Fader_Two_Way(int _min, int _max, unsigned long _t1, unsigned long _t2, unsigned long _d1, unsigned long _d2, unsigned long *_t0) {\r\n  unsigned long et = millis() - *_t0;\r\n  if (et < _t1)\r\n  {\r\n    return (double)(et)*(double)(_max - _min)/(double)_t1 + _min;\r\n  }\r\n  else if (et >= _t1 && et < _t1 + _d1)\r\n  {\r\n    return _max;\r\n  }\r\n  else if (et >= _t1 + _d1 && et < _t1 + _d1 + _t2)\r\n  {\r\n    return _max - ((double)(et -_t1 - _d1)*(double)(_max - _min)/(double)_t2 + _min) + _min;\r\n  }\r\n  else if (et >= _t1 + _d1 + _t2 && et < _t1 + _d1 + _t2 + _d2)\r\n  {\r\n    return _min;\r\n  }\r\n  else\r\n  {\r\n    *_t0 = millis();\r\n    return _min;\r\n  }\r\n}\r\n";
 
             //_________________________________blinkfunction_________________________________//
             _f = new C_blinkfunction();
@@ -510,7 +510,7 @@ namespace Firefly_X
             _f.m_functiondesc = "\r\n" + "//Binary Blink: Oscillates 0's and 1's based on an incoming pattern of integers." + "\r\n";
             // Outputs 1 for the first _t ms and 0 for the next _t ms. The cycle restarts only when
             // _r is true. _s is not read.
-            _f.m_code = _f.m_functiondesc  + "int Binary_Blink(int _t, boolean _s, boolean _r, unsigned long *_t0) {\r\n  unsigned long et = millis() - *_t0;\r\n  if (et < _t)\r\n  {\r\n    return 1;\r\n  }\r\n  else if (et >= _t && et < _t * 2)\r\n  {\r\n    return 0;\r\n  }\r\n  else if (et > _t * 2 && _r == true)\r\n  {\r\n    *_t0 = millis();\r\n  }\r\n  else\r\n  {\r\n    return 0;\r\n  }\r\n}\r\n";
+            _f.m_code = _f.m_functiondesc  + "int Binary_Blink(int _t, boolean _s, boolean _r, unsigned long *_t0) {\r\n  unsigned long et = millis() - *_t0;\r\n  if (et < _t)\r\n  {\r\n    return 1;\r\n  }\r\n  else if (et >= _t && et < _t * 2)\r\n  {\r\n    return 0;\r\n  }\r\n  else if (et > _t * 2 && _r == true)\r\n  {\r\n    *_t0 = millis();\r\n    return 1;\r\n  }\r\n  else\r\n  {\r\n    return 0;\r\n  }\r\n}\r\n";
 
             //######################################################################################################################
             //##                                             INTERFACE FUNCTIONS                                                  ##
@@ -594,10 +594,10 @@ namespace Firefly_X
             // must persist between calls.
             _ftwo.fnd[0].m_code = _ftwo.fnd[0].m_functiondesc + "boolean AND_Flip_Flop(boolean _s, boolean _r, boolean *_o) {\r\n  if(_s && _r) *_o = !*_o;\r\n  return *_o;\r\n}\r\n";
 
-            _ftwo.fnd[1].m_functioname = "AND_Flip_Flop";
+            _ftwo.fnd[1].m_functioname = "AND_Flip_Flop_Inverse";
             _ftwo.fnd[1].m_functiondesc = "\r\n" + "//AND_Flip_Flop: The output will toggle to its complement only if both inputs are set to true." + "\r\n";
             // The second output returns the complement of the same stored state.
-            _ftwo.fnd[1].m_code = _ftwo.fnd[1].m_functiondesc + "boolean AND_Flip_Flop(boolean _s, boolean _r, boolean *_o) {\r\n  if(_s && _r) *_o = !*_o;\r\n  return !*_o;\r\n}\r\n";
+            _ftwo.fnd[1].m_code = _ftwo.fnd[1].m_functiondesc + "boolean AND_Flip_Flop_Inverse(boolean _s, boolean _r, boolean *_o) {\r\n  if(_s && _r) *_o = !*_o;\r\n  return !*_o;\r\n}\r\n";
 
             //_________________________________NOR_Flip_Flop_________________________________//
             _ftwo = new C_NOR_Flip_Flop();
@@ -609,9 +609,9 @@ namespace Firefly_X
             // Reset is applied after set, so when both are true the stored state ends false.
             _ftwo.fnd[0].m_code = _ftwo.fnd[0].m_functiondesc + "boolean NOR_Flip_Flop(boolean _s, boolean _r, boolean *_o) {\r\n  if(_s) *_o = true;\r\n  if(_r) *_o = false;\r\n  return *_o;\r\n}\r\n";
 
-            _ftwo.fnd[1].m_functioname = "NOR_Flip_Flop";
+            _ftwo.fnd[1].m_functioname = "NOR_Flip_Flop_Inverse";
             _ftwo.fnd[1].m_functiondesc = "\r\n" + "//NOR_Flip_Flop: The output will toggle to false when R=true and S=false, while it will toggle to true if S=true and R=false." + "\r\n";
-            _ftwo.fnd[1].m_code = _ftwo.fnd[1].m_functiondesc + "boolean NOR_Flip_Flop(boolean _s, boolean _r, boolean *_o) {\r\n  if(_s) *_o = true;\r\n  if(_r) *_o = false;\r\n  return !*_o;\r\n}\r\n";
+            _ftwo.fnd[1].m_code = _ftwo.fnd[1].m_functiondesc + "boolean NOR_Flip_Flop_Inverse(boolean _s, boolean _r, boolean *_o) {\r\n  if(_s) *_o = true;\r\n  if(_r) *_o = false;\r\n  return !*_o;\r\n}\r\n";
 
             //_________________________________Bang_________________________________//
             _ftwo = new C_Bang();
@@ -624,11 +624,11 @@ namespace Firefly_X
             // input changes from false to true.
             _ftwo.fnd[0].m_code = _ftwo.fnd[0].m_functiondesc + "boolean Bang(boolean _b, boolean *_bangset) {\r\n  boolean UpEdge = false;\r\n  boolean DownEdge = false;\r\n  if(_b && !*_bangset){\r\n    *_bangset = true;\r\n    UpEdge = true;\r\n  }else if(!_b && *_bangset){\r\n    *_bangset = false;\r\n    DownEdge = true;\r\n  }\r\n  return UpEdge;\r\n}\r\n";
 
-            _ftwo.fnd[1].m_functioname = "Bang";
+            _ftwo.fnd[1].m_functioname = "Bang_False";
             _ftwo.fnd[1].m_functiondesc = "\r\n" + "//Bang_False: Returns a momentary True value when it detects the input boolean has switched to False." + "\r\n";
             // The second output uses the same edge tracking but returns true only on the call
             // where the input changes from true to false.
-            _ftwo.fnd[1].m_code = _ftwo.fnd[1].m_functiondesc + "boolean Bang(boolean _b, boolean *_bangset) {\r\n  boolean UpEdge = false;\r\n  boolean DownEdge = false;\r\n  if(_b && !*_bangset){\r\n    *_bangset = true;\r\n    UpEdge = true;\r\n  }else if(!_b && *_bangset){\r\n    *_bangset = false;\r\n    DownEdge = true;\r\n  }\r\n  return DownEdge;\r\n}\r\n";
+            _ftwo.fnd[1].m_code = _ftwo.fnd[1].m_functiondesc + "boolean Bang_False(boolean _b, boolean *_bangset) {\r\n  boolean UpEdge = false;\r\n  boolean DownEdge = false;\r\n  if(_b && !*_bangset){\r\n    *_bangset = true;\r\n    UpEdge = true;\r\n  }else if(!_b && *_bangset){\r\n    *_bangset = false;\r\n    DownEdge = true;\r\n  }\r\n  return DownEdge;\r\n}\r\n";
         }
 
 

@@ -574,7 +574,7 @@ namespace Firefly_X
 						_c += "0";
 						return;
 					}
-					_c = _c + s.PersistentData.get_DataList(0).ToString();
+					_c = _c + s.PersistentData.get_DataList(0)[0].ToString();
 					return;
 				}
 

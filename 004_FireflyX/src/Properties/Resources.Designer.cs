@@ -58,6 +58,15 @@ namespace Firefly_X.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to the contents of ../Resources/FFCasts.h.
+        /// </summary>
+        internal static string FFCasts {
+            get {
+                return ResourceManager.GetString("FFCasts", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap Icon_AND_FlipFlop {

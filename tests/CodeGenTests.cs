@@ -1,0 +1,115 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Example;
+using Firefly_X;
+using Grasshopper.Kernel.Types;
+using Xunit;
+
+namespace Tests
+{
+  public class CodeGenTests
+  {
+    /// <summary>Compiles (and with run, runs) C++ on this machine against tests/data's Arduino.h.</summary>
+    private static string Gpp(string file, bool run)
+    {
+      string exe = file + ".out";
+      string args = (run ? "" : "-fsyntax-only ") + "-Wall -Werror=return-type -I " + Definition.Root("tests", "data") +
+        " -include Arduino.h -x c++ " + file + (run ? " -o " + exe : "");
+      foreach (string command in run ? new[] { "g++ " + args, exe } : new[] { "g++ " + args })
+      {
+        string[] parts = command.Split(new[] { ' ' }, 2);
+        ProcessStartInfo start = new ProcessStartInfo(parts[0], parts.Length > 1 ? parts[1] : "")
+        { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+        using (Process p = Process.Start(start))
+        {
+          string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+          p.WaitForExit();
+          Assert.True(p.ExitCode == 0, command + "\n" + output);
+          if (parts[0] == exe) return output;
+        }
+      }
+      return "";
+    }
+
+    private static Host Sketch(string path)
+    {
+      return Definition.Run("add w Uno Write", "add slider Number Slider", "set slider 128", "add t Boolean Toggle",
+        "set t true", "add txt Text", "set txt HIGH", "add sm Smoothing Temporal", "wire slider sm.V",
+        "wire sm.S w.DPin9~", "menu w.DPin9~ PWM", "wire t w.DPin13", "wire txt w.DPin12", "add avg Smoothing Moving Average",
+        "set avg.N 4", "wire slider avg.V", "wire avg.S w.DPin10~", "menu w.DPin10~ Servo",
+        "add cg Code Generator", "wire w.Out cg.Input", "set cg.Path " + path, "solve");
+    }
+
+    [Fact]
+    public void CodeGenerator()
+    {
+      string folder = Path.Combine(Path.GetTempPath(), "firefly-" + Guid.NewGuid().ToString("N"));
+      Host h = Sketch(Path.Combine(folder, "my sketch.txt"));
+      string code = (string)h.Output("cg.Code")[0];
+      Assert.Contains("analogWrite(9, Smoothing_Temporal(128,0.9, &", code);
+      Assert.Contains("digitalWrite(13, true);", code);
+      // Unwired text goes into the sketch as its text.
+      Assert.Contains("digitalWrite(12, HIGH);", code);
+      Assert.Contains("servo10.write(Smoothing_Moving_Average(128,4, smoothlist_0", code);
+      Assert.Contains("double smoothlist_0[4];", code);
+      Assert.Contains("pinMode(13, OUTPUT);", code);
+      // Written into a folder of the sketch's name, with the header beside it.
+      string sketch = Path.Combine(folder, "my_sketch", "my_sketch.ino");
+      Assert.Equal(code, File.ReadAllText(sketch));
+      Assert.Contains("struct Interval", File.ReadAllText(Path.Combine(folder, "my_sketch", "FFCasts.h")));
+      Gpp(sketch, false);
+    }
+
+    [Fact]
+    public void CodeEditor()
+    {
+      Host h = Sketch("");
+      h.Run("menu cg Open in Firefly Code Editor");
+      Assert.True(CodeGen.FFCodeEdit.Visible);
+      Assert.Equal(h.Output("cg.Code")[0], CodeGen.FFCodeEdit.textEditorControl1.Text);
+      Assert.Equal("Untitled.ino Firefly Code Editor", CodeGen.FFCodeEdit.Text);
+      CodeGen.FFCodeEdit.Close();
+    }
+
+    private static void Call(C_codefunctionmanager m, ref string c, string name, int output, string args)
+    {
+      c += "  printf(\"%g \", (double)";
+      m.StartFunctionCall(name, ref c, null, new GH_Integer(output));
+      c += args;
+      m.EndFunctionCall(ref c);
+      c += ");\r\n";
+    }
+
+    [Fact]
+    public void CodeFunctions()
+    {
+      C_codefunctionmanager m = new C_codefunctionmanager();
+      m.AddDefaultFunctions();
+      m.ResetIncludedFlags();
+      string calls = "";
+      Call(m, ref calls, "Gate_Majority", 0, "true,true,false");
+      Call(m, ref calls, "AND_Flip_Flop", 0, "true,true");
+      Call(m, ref calls, "AND_Flip_Flop", 1, "true,true");
+      Call(m, ref calls, "NOR_Flip_Flop", 0, "true,false");
+      Call(m, ref calls, "NOR_Flip_Flop", 1, "true,false");
+      Call(m, ref calls, "Bang", 0, "true");
+      Call(m, ref calls, "Bang", 1, "true");
+      // At 3 s past the start (0), a 1 s fade held for 1 s restarts at its minimum.
+      Call(m, ref calls, "Fader_One_Way", 0, "10,20,1000,1000");
+      Call(m, ref calls, "Fader_Two_Way", 0, "10,20,500,500,500,500");
+      Call(m, ref calls, "Binary_Blink", 0, "1000,true,true");
+      string c = "#include <stdio.h>\r\n#include \"FFCasts.h\"\r\n";
+      m.AddIncludedFunctionCode(ref c);
+      c += "int main() {\r\n";
+      m.AddFunctionSetUpCode(ref c);
+      c += "  now_ms = 3000;\r\n" + calls + "  return 0;\r\n}\r\n";
+      // Each body once, however many calls.
+      Assert.Equal(1, c.Split(new[] { "boolean AND_Flip_Flop(" }, StringSplitOptions.None).Length - 1);
+      string file = Path.Combine(Path.GetTempPath(), "firefly-" + Guid.NewGuid().ToString("N") + ".cpp");
+      File.WriteAllText(file, c);
+      File.Copy(Definition.Root("004_FireflyX", "src", "Resources", "FFCasts.h"), Path.Combine(Path.GetTempPath(), "FFCasts.h"), true);
+      Assert.Equal("1 1 0 1 0 1 0 10 10 1 ", Gpp(file, true));
+    }
+  }
+}
