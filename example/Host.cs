@@ -235,6 +235,23 @@ namespace Example
       GH_Keyboard.SetKeyState((Keys)Enum.Parse(typeof(Keys), key, true), down);
     }
 
+    /// <summary>Answers the next dialog box that opens with the given result, as a user would.</summary>
+    public void Dialog(DialogResult result)
+    {
+      Thread answer = new Thread(() =>
+      {
+        for (int i = 0; i < 600; i++, Thread.Sleep(50))
+        {
+          Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+          if (box == null) continue;
+          box.Invoke((Action)(() => box.DialogResult = result));
+          return;
+        }
+      });
+      answer.IsBackground = true;
+      answer.Start();
+    }
+
     /// <summary>Adds an input at an index of a component with variable inputs, as the host's + button does.</summary>
     public void Insert(string name, int index)
     {
@@ -277,6 +294,7 @@ namespace Example
         case "drag": Drag(w[1], f(2), f(3), f(4), f(5)); break;
         case "menu": Menu(w[1], tail); break;
         case "key": Key(w[1], w[2] == "down"); break;
+        case "dialog": Dialog((DialogResult)Enum.Parse(typeof(DialogResult), w[1], true)); break;
         case "insert": Insert(w[1], int.Parse(w[2])); break;
         case "point": Point(w[1], w[2], w.Length > 3 && w[3] == "selected"); break;
         default: throw new ArgumentException("Unknown command: " + line);

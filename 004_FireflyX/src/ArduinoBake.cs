@@ -658,7 +658,8 @@ namespace Firefly_X
                             psi.UseShellExecute = true;
                             psi.WorkingDirectory = folder;
 
-                            procthread = new System.Threading.Thread(LaunchProccess);
+                            // The port is reopened once the upload is over, so it does not compete with it.
+                            procthread = new System.Threading.Thread(() => { LaunchProccess(); if (reopen) port.OpenSerialPort(baudrate); });
                             // A background thread does not keep the host process alive on exit.
                             procthread.IsBackground = true;
                             procthread.Start();
@@ -673,7 +674,7 @@ namespace Firefly_X
 
             }
 
-            if (reopen)
+            if (reopen && (procthread == null || !procthread.IsAlive))
                 port.OpenSerialPort(baudrate);
 
         }

@@ -83,6 +83,65 @@ namespace Firefly_X
     }
 
     /// <summary>
+    /// The board an upload is built for, chosen from the parameter's right-click menu (Uno to
+    /// begin with) and saved with the file.
+    /// </summary>
+    public class Board_Select : Param_Integer
+    {
+        private static readonly string[] s_boards = { "Uno", "Mega2560", "Duem328", "Duem168", "Mega1280", "Mini", "Fio", "BT328",
+            "BT168", "LilyPad328", "LilyPad168", "Pro5V328", "Pro5V168", "Pro3V328", "Pro3V168", "NG168" };
+        private string m_board = "Uno";
+
+        public bool Uno { get { return m_board == "Uno"; } }
+        public bool Mega2560 { get { return m_board == "Mega2560"; } }
+        public bool Duem328 { get { return m_board == "Duem328"; } }
+        public bool Duem168 { get { return m_board == "Duem168"; } }
+        public bool Mega1280 { get { return m_board == "Mega1280"; } }
+        public bool Mini { get { return m_board == "Mini"; } }
+        public bool Fio { get { return m_board == "Fio"; } }
+        public bool BT328 { get { return m_board == "BT328"; } }
+        public bool BT168 { get { return m_board == "BT168"; } }
+        public bool LilyPad328 { get { return m_board == "LilyPad328"; } }
+        public bool LilyPad168 { get { return m_board == "LilyPad168"; } }
+        public bool Pro5V328 { get { return m_board == "Pro5V328"; } }
+        public bool Pro5V168 { get { return m_board == "Pro5V168"; } }
+        public bool Pro3V328 { get { return m_board == "Pro3V328"; } }
+        public bool Pro3V168 { get { return m_board == "Pro3V168"; } }
+        public bool NG168 { get { return m_board == "NG168"; } }
+
+        public override Guid ComponentGuid
+        {
+            get { return new Guid("{6e1d9b42-3c85-4f07-a2b9-8d4f1e7c5a30}"); }
+        }
+
+        public override GH_Exposure Exposure
+        {
+            get { return GH_Exposure.hidden; }
+        }
+
+        public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
+        {
+            foreach (string board in s_boards)
+            {
+                string b = board;
+                Menu_AppendItem(menu, board, (s, e) => { m_board = b; ExpireSolution(true); }, true, m_board == board);
+            }
+        }
+
+        public override bool Write(GH_IO.Serialization.GH_IWriter writer)
+        {
+            writer.SetString("Board", m_board);
+            return base.Write(writer);
+        }
+
+        public override bool Read(GH_IO.Serialization.GH_IReader reader)
+        {
+            m_board = reader.GetString("Board");
+            return base.Read(reader);
+        }
+    }
+
+    /// <summary>
     /// The pins of a board that the Code Generator reads: outputs named APinN (analog) and DPinN
     /// (digital).
     /// </summary>

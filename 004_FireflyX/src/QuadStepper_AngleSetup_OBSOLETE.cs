@@ -395,7 +395,7 @@ namespace Firefly_X
                             break;
                         }
                     }
-                    // A new input gets its slot's default as volatile data, so the component can
+                    // A new input gets its slot's default as persistent data, so the component can
                     // solve before anything is wired.
                     if (iGH_Param == null)
                     {
@@ -406,7 +406,7 @@ namespace Firefly_X
                         iGH_Param.MutableNickName = false;
                         if (iGH_Param.Sources.Count == 0)
                         {
-                            iGH_Param.AddVolatileData(new Grasshopper.Kernel.Data.GH_Path(0), 0, StateDefaultValues[i]);
+                            ((Param_Integer)iGH_Param).SetPersistentData(StateDefaultValues[i]);
                         }
                     }
                     Params.Input.Add(iGH_Param);

@@ -209,6 +209,8 @@ namespace Firefly_X
                 reader.TryGetBoolean( "State", i, ref v );
                 States[i] = v;
             }
+            m_caseflag = Step = States[1];
+            Deg = States[0];
             Params.ReadAllParameterData( reader );
 
             return base.Read( reader );

@@ -645,5 +645,14 @@ namespace Firefly_X.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the contents of ../Resources/makeproto.mk.
+        /// </summary>
+        internal static string makeproto {
+            get {
+                return ResourceManager.GetString("makeproto", resourceCulture);
+            }
+        }
     }
 }

@@ -1,0 +1,1 @@
+/usr/share/arduino/hardware/arduino/avr/cores/arduino/wiring_shift.c
