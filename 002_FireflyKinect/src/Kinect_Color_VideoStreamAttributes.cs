@@ -40,7 +40,7 @@ namespace Firefly_Kinect
 
         Cursor m_cursor = Cursors.Arrow;
 
-        internal Kinect_Color_VideoStreamAttributes(Kinect_Color_VideoStream component)
+        internal Kinect_Color_VideoStreamAttributes(GH_Component component)
             : base(component)
         {
             // New nodes start at 240 by 180. Later resizing is clamped between 100 and 800 in each
@@ -151,7 +151,7 @@ namespace Firefly_Kinect
             // checked against the resize borders, so it can also start a resize.
             if (this.PauseButton.Contains(e.CanvasLocation) && this.DrawVideo)
             {
-                Kinect_Color_VideoStream k = base.DocObject as Kinect_Color_VideoStream;
+                dynamic k = base.DocObject;
 
                 k.Paused = !k.Paused;
                 k.ExpireSolution(true);
@@ -331,7 +331,7 @@ namespace Firefly_Kinect
 
                 mainCaps.Render(graphics, Selected, Owner.Locked, false);
 
-                Kinect_Color_VideoStream dko = DocObject as Kinect_Color_VideoStream;
+                dynamic dko = DocObject;
 
                 // The picture is drawn only when video is enabled and a frame exists. Otherwise a
                 // checker pattern with a no-preview icon fills the area.

@@ -6,6 +6,7 @@ using Grasshopper.Kernel.Attributes;
 using Firefly;
 using Firefly.Kinect.V2;
 using Firefly_Bridge;
+using Firefly_X;
 
 namespace Firefly.Kinect.V2
 {

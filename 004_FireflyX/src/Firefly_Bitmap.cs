@@ -132,17 +132,14 @@ namespace Firefly_Bridge
             needupdate = true;
         }
 
-        /// <summary>Resamples every pixel field to rx by ry, nearest neighbour, up or down.</summary>
+        /// <summary>Resamples every pixel field to rx by ry, nearest neighbour, up or down; an empty bitmap stays empty.</summary>
         public void SetResolution(int rx, int ry)
         {
-            if (rx < 1 || ry < 1 || (rx == Rx && ry == Ry)) return;
+            if (rx < 1 || ry < 1 || Rx == 0 || Ry == 0 || (rx == Rx && ry == Ry)) return;
             Firefly_Pixel[,] resampled = new Firefly_Pixel[rx, ry];
-            if (Rx > 0 && Ry > 0)
-            {
-                for (int y = 0; y < ry; y++)
-                    for (int x = 0; x < rx; x++)
-                        resampled[x, y] = pixels[x * Rx / rx, y * Ry / ry];
-            }
+            for (int y = 0; y < ry; y++)
+                for (int x = 0; x < rx; x++)
+                    resampled[x, y] = pixels[x * Rx / rx, y * Ry / ry];
             pixels = resampled;
             needupdate = true;
         }

@@ -652,6 +652,9 @@ namespace Firefly_X
 
                             lastbuffersize = nBytesLength;
 
+                            // Parsed before the next receive can write into the buffer.
+                            updateSliders();
+
                             // Start another receive operation
                             EndPoint epSender2 = new IPEndPoint(IPAddress.Any, 0);
 
@@ -661,8 +664,6 @@ namespace Firefly_X
                             udpSock.BeginReceiveFrom(buffer, 0, buffer.Length,
                                SocketFlags.None, ref epSender2,
                              new AsyncCallback(DoReceiveFrom), udpSock);
-
-                            updateSliders();
                         }
                     }
 
