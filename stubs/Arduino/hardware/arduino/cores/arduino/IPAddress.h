@@ -1,1 +1,0 @@
-/usr/share/arduino/hardware/arduino/avr/cores/arduino/IPAddress.h
