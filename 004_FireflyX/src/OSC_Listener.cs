@@ -245,7 +245,7 @@ namespace Firefly_X
         /// <summary>
         /// Parses the datagram in buffer and stores its value under its address. Only the first
         /// byte equal to 44 is acted on, because every path from there ends in break. The address
-        /// is the first j-1 bytes before that byte.
+        /// is the first j-1 bytes before that byte, without the NUL bytes that pad it.
         /// </summary>
         void updateSliders()
         {
@@ -429,8 +429,8 @@ namespace Firefly_X
                             break;
                         }
 
-                        // Everything from j+4 to the end of the datagram becomes the value. When
-                        // j+4 equals len, the value is an empty string.
+                        // Everything from j+4 to the end of the datagram, without its NUL padding,
+                        // becomes the value. When j+4 equals len, the value is an empty string.
                         if (ByteAt(j + 1, len) == 115)
                         {
                             // string
