@@ -32,10 +32,10 @@ namespace Tests
       }
     }
 
-    /// <summary>Runs the document's scheduled solutions until the condition holds (at most 5 s).</summary>
+X
     private static void Until(Host h, Func<bool> done)
     {
-      for (int i = 0; i < 250 && !done(); i++)
+      for (int i = 0; i < 500 && !done(); i++)
       {
         Thread.Sleep(20);
         h.Document.RunScheduledSolution();

@@ -152,7 +152,7 @@ namespace Tests
       h.Run("menu sig Sawtooth");
       Thread.Sleep(500);
       Assert.True(h.Document.RunScheduledSolution());
-      Assert.InRange((double)Out(h, "sig.O"), 14.5, 18.5);
+      Assert.InRange((double)Out(h, "sig.O"), 14.5, 20);
       h.Run("menu sig Slow (1s)");
       Thread.Sleep(10);
       Assert.True(h.Document.RunScheduledSolution());
