@@ -32,7 +32,7 @@ namespace Tests
       }
     }
 
-X
+    /// <summary>Runs the document's scheduled solutions until the condition holds (at most 10 s).</summary>
     private static void Until(Host h, Func<bool> done)
     {
       for (int i = 0; i < 500 && !done(); i++)
