@@ -18,16 +18,9 @@ namespace Tests
         "set bmp.B 0;0;255;0", "set bmp.A 255;255;255;255", "set bmp.Rx 2", "set bmp.Ry 2");
     }
 
-    private static string Folder()
-    {
-      string folder = Path.Combine(Path.GetTempPath(), "firefly-" + Guid.NewGuid().ToString("N"));
-      Directory.CreateDirectory(folder);
-      return folder;
-    }
-
     private static Color Pixel(Host h, int x, int y)
     {
-      string file = Path.Combine(Folder(), "canvas.png");
+      string file = Path.Combine(Definition.Folder(), "canvas.png");
       h.Run("render " + file);
       using (Bitmap picture = new Bitmap(file)) return picture.GetPixel(x, y);
     }
@@ -51,7 +44,7 @@ namespace Tests
     [Fact]
     public void Snapshot()
     {
-      string folder = Folder();
+      string folder = Definition.Folder();
       Host h = Source();
       h.Run("add snap Snapshot");
       h.Run("wire bmp.Bmp snap.Bmp");
@@ -83,7 +76,7 @@ namespace Tests
     [Fact]
     public void SnapshotSequence()
     {
-      string folder = Folder();
+      string folder = Definition.Folder();
       Host h = Sequence("Snapshot Sequence", folder);
       h.Run("solve 2 20");
       Assert.Empty(Directory.GetFiles(folder));
@@ -101,7 +94,7 @@ namespace Tests
     [Fact]
     public void SnapshotSequenceObsolete()
     {
-      string folder = Folder();
+      string folder = Definition.Folder();
       Host h = Sequence("Bitmap_Snapshot_Sequence_OBSOLETE", folder);
       h.Run("solve 2 20");
       Assert.Empty(Directory.GetFiles(folder));

@@ -44,7 +44,7 @@ namespace Tests
     [Fact]
     public void CodeGenerator()
     {
-      string folder = Path.Combine(Path.GetTempPath(), "firefly-" + Guid.NewGuid().ToString("N"));
+      string folder = Definition.Folder();
       Host h = Sketch(Path.Combine(folder, "my sketch.txt"));
       string code = (string)h.Output("cg.Code")[0];
       Assert.Contains("analogWrite(9, Smoothing_Temporal(128,0.9, &", code);
@@ -106,9 +106,9 @@ namespace Tests
       c += "  now_ms = 3000;\r\n" + calls + "  return 0;\r\n}\r\n";
       // Each body once, however many calls.
       Assert.Equal(1, c.Split(new[] { "boolean AND_Flip_Flop(" }, StringSplitOptions.None).Length - 1);
-      string file = Path.Combine(Path.GetTempPath(), "firefly-" + Guid.NewGuid().ToString("N") + ".cpp");
+      string folder = Definition.Folder(), file = Path.Combine(folder, "calls.cpp");
       File.WriteAllText(file, c);
-      File.Copy(Definition.Root("004_FireflyX", "src", "Resources", "FFCasts.h"), Path.Combine(Path.GetTempPath(), "FFCasts.h"), true);
+      File.Copy(Definition.Root("004_FireflyX", "src", "Resources", "FFCasts.h"), Path.Combine(folder, "FFCasts.h"));
       Assert.Equal("1 1 0 1 0 1 0 10 10 1 ", Gpp(file, true));
     }
   }

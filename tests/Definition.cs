@@ -37,6 +37,14 @@ namespace Tests
       return Root("example", name);
     }
 
+    /// <summary>A new empty folder of the tests' own.</summary>
+    public static string Folder()
+    {
+      string folder = Path.Combine(Path.GetTempPath(), "firefly-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      return folder;
+    }
+
     public static Host Run(params string[] lines)
     {
       Host host = new Host(TextWriter.Null);

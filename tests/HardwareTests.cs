@@ -14,11 +14,10 @@ namespace Tests
   public sealed class Board : IDisposable
   {
     private readonly Process m_socat, m_board;
-    public readonly string Folder = Path.Combine(Path.GetTempPath(), "firefly-" + Guid.NewGuid().ToString("N"));
+    public readonly string Folder = Definition.Folder();
 
     public Board(int port)
     {
-      Directory.CreateDirectory(Folder);
       m_socat = Process.Start("socat", "pty,raw,echo=0,link=" + Folder + "/host pty,raw,echo=0,link=" + Folder + "/board");
       for (int i = 0; i < 100 && !File.Exists(Folder + "/board"); i++) Thread.Sleep(50);
       m_board = Process.Start("python3", Definition.Root("stubs", "Board", "board.py") + " " + Folder + "/board --flash " + Folder + "/flash.bin");
