@@ -119,16 +119,6 @@ namespace Grasshopper.Kernel
       AfterSolveInstance();
     }
 
-    public override bool Write(GH_IWriter writer)
-    {
-      return base.Write(writer);
-    }
-
-    public override bool Read(GH_IReader reader)
-    {
-      return base.Read(reader);
-    }
-
     public class GH_InputParamManager
     {
       private readonly GH_Component m_owner;
