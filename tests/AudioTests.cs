@@ -63,6 +63,9 @@ namespace Tests
       Assert.Equal(198, bands.Length);
       Assert.Equal(49 - 2, Array.IndexOf(bands, bands.Max()));
       h.Run("render " + Path.GetTempFileName() + ".png");
+      // Deleting it stops the sound capture.
+      h.Document.RemoveObject(h["spec"], false);
+      Assert.False(SoundIn.Listening);
     }
 
     [Fact]
@@ -91,9 +94,10 @@ namespace Tests
     [Fact]
     public void WaveformGenerator()
     {
-      Host h = Definition.Run("add w Waveform Generator", "set w.D 0.001", "set w.F 1.25", "set w.A 2", "solve");
-      Assert.Equal(22, h.Output("w.W").Count);
-      Assert.Equal(new object[] { 0.0, 0.5, 1.0, 1.5, 0.0 }, h.Output("w.W").Take(5).ToArray());
+      // A 1000 Hz sawtooth at 22500 samples a second, starting a quarter period in.
+      Host h = Definition.Run("add w Waveform Generator", "set w.D 0.002", "set w.F 1000", "set w.P 0.25", "set w.A 2", "solve");
+      Assert.Equal(45, h.Output("w.W").Count);
+      Assert.Equal(new[] { 0.5, 0.589, 0.678 }, h.Output("w.W").Take(3).Select(v => Math.Round((double)v, 3)));
     }
   }
 }

@@ -134,9 +134,10 @@ namespace Tests
       // Set point 50 above the value 40 on 0..100: the first output is the proportional step, 51.
       Host h = Definition.Run("add pid PID", "solve");
       Assert.Equal(51, (double)Out(h, "pid.O"), 6);
+      // A tenth of a second later the integral adds its part (0.1 x 0.2 x 0.1, 0.1 or more).
       Thread.Sleep(100);
       h.Run("solve 1 1");
-      Assert.InRange((double)Out(h, "pid.O"), 51, 52);
+      Assert.InRange((double)Out(h, "pid.O"), 51.1, 53);
     }
 
     [Fact]
@@ -157,6 +158,9 @@ namespace Tests
       Thread.Sleep(10);
       Assert.True(h.Document.RunScheduledSolution());
       Assert.InRange((h.Document.ScheduledTime - DateTime.Now).TotalMilliseconds, 800, 900);
+      // Solved twice while stopped, it resumes inside the range.
+      foreach (string line in new[] { "set sig.S false", "solve", "solve 1 50", "set sig.S true", "solve" }) h.Run(line);
+      Assert.InRange((double)Out(h, "sig.O"), 10, 20);
       h.Run("render " + System.IO.Path.GetTempFileName() + ".png");
     }
   }

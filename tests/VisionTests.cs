@@ -311,6 +311,10 @@ namespace Tests
         Assert.Equal(line[0].X, line[1].X, 9);
       }
       Assert.Equal(5, h.Output("t.L").Count);
+      // On a field from (10, 5), a seed over the flat first column (x below 18) stays put.
+      h = Source("0;0;200;0;0;200", "0;0;200;0;0;200", "0;0;200;0;0;200");
+      foreach (string line in new[] { "add t Bitmap Tracer", "wire bmp.Bmp t.Bmp", "set t.N 30", "set t.Sx 10 to 34", "set t.Sy 5 to 23", "solve 2 1" }) h.Run(line);
+      Assert.All(h.Output("t.L").Cast<Polyline>(), l => Assert.Equal(l[0].X < 18, l.Count == 1));
     }
 
     [Fact]

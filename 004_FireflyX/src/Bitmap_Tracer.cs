@@ -123,15 +123,15 @@ namespace Firefly_X
                     {
                         int post_count = (int)tracers[i].Count;
 
-                        // The last point is divided by the field size and clamped to [0, 1].
-                        // Example: x = 12 with size 24 gives 0.5.
-                        double UU = (tracers[i][post_count - 1].X / (double)xsize);
+                        // The last point, less the interval's start, is divided by the field size and
+                        // clamped to [0, 1]. Example: x = 12 with Sx 0..24 gives 0.5.
+                        double UU = ((tracers[i][post_count - 1].X - xu.Min) / (double)xsize);
                         if (UU <= 0.0)
                             UU = 0.0;
                         else if (UU >= 1.0)
                             UU = 1.0;
 
-                        double VU = (tracers[i][post_count - 1].Y / (double)ysize);
+                        double VU = ((tracers[i][post_count - 1].Y - yu.Min) / (double)ysize);
                         if (VU <= 0.0)
                             VU = 0.0;
                         else if (VU >= 1.0)

@@ -123,6 +123,14 @@ namespace Firefly_X
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
+            // Events are hooked, and this instance counted, on the first solve.
+            if (mydoc == null)
+            {
+                mydoc = OnPingDocument();
+                Grasshopper.Instances.DocumentServer.DocumentRemoved += new GH_DocumentServer.DocumentRemovedEventHandler(OnDocRemoved);
+                mydoc.ObjectsDeleted += new GH_Document.ObjectsDeletedEventHandler(ObjectsDeleted);
+                soundin_count++;
+            }
 
             if (!SoundIn.Listening)
             {
@@ -133,8 +141,6 @@ namespace Firefly_X
             // volumes and peaks are output again.
             if (SoundIn.Listening)
             {
-                // Incremented on every solve while listening, not once per instance.
-                soundin_count++;
                 NoteBand.Clear();
 
                 SoundIn.GetLatestSample();

@@ -122,7 +122,7 @@ namespace Firefly_X
                 // within one clock tick give zero.
                 var dt = lastUpdate == DateTime.MinValue ? 0 : (now - lastUpdate).TotalSeconds;
 
-                if (m_pv >= pvMin && m_pv <= pvMax)  // Prevent integral windup
+                if (m_pv >= -1 && m_pv <= 1)  // Prevent integral windup
                 {
                     errSumAcc = errSum + dt * err;
                     iTerm = m_i * errSumAcc;

@@ -363,9 +363,10 @@ namespace Firefly_X
                         }
                         else
                         {
-                            // Stores the stop time minus any earlier pause so the restart branch
-                            // can derive the pause length. Nothing is output while stopped.
-                            waittime = Environment.TickCount - waittime;
+                            // Stores the stop time minus any earlier pause, once, on the first stopped
+                            // solve, so the restart branch can derive the pause length. Nothing is
+                            // output while stopped.
+                            if (!justswitched) waittime = Environment.TickCount - waittime;
                             justswitched = true;
                         }
                     }

@@ -76,9 +76,9 @@ namespace Firefly_X
 
             for (int i = 0; i < sample_period; i++) 
             {
-                // Math.Floor keeps a negative phase in range. With freq 100, phase -0.25 and i 3,
-                // x is 299.75, giving 0.75*amp.
-                double x = i * freq + phase;
+                // Math.Floor keeps a negative phase in range. With phase -0.25 and i 0, x is -0.25,
+                // giving 0.75*amp.
+                double x = i * freq / 22500 + phase;
                 waveform_samples.Add(amp * (x - Math.Floor(x)));
             }
 
