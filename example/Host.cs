@@ -297,6 +297,7 @@ namespace Example
         case "dialog": Dialog((DialogResult)Enum.Parse(typeof(DialogResult), w[1], true)); break;
         case "insert": Insert(w[1], int.Parse(w[2])); break;
         case "point": Point(w[1], w[2], w.Length > 3 && w[3] == "selected"); break;
+        case "delete": Document.RemoveObject(this[w[1]], false); break;
         default: throw new ArgumentException("Unknown command: " + line);
       }
     }

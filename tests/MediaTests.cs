@@ -60,10 +60,14 @@ namespace Tests
       VideoIN.TheVideoIN.Stop();
       Host h = Definition.Run("add load Load Video File", "set load.P " + Definition.Example("clip.gif"), "solve");
       Assert.False(VideoIN.TheVideoIN.IsVideoCapturing);
-      h.Run("set load.S true");
-      h.Run("solve");
+      foreach (string line in new[] { "set load.S true", "add parts Bitmap Decompose", "wire load.Bmp parts.Bmp", "solve" }) h.Run(line);
       Assert.True(VideoIN.TheVideoIN.IsVideoCapturing);
       Assert.Equal(4, VideoIN.TheVideoIN.RawResX);
+      Assert.Equal(new object[] { 255, 255, 0, 0 }, BottomRowRed(h));
+      // A timer's next solve shows the next frame, without starting the clip over.
+      Thread.Sleep(120);
+      h.Run("solve 1 1");
+      Assert.Equal(new object[] { 255, 255, 255, 0 }, BottomRowRed(h));
     }
 
     [Fact]

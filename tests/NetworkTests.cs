@@ -35,8 +35,9 @@ namespace Tests
     [Fact]
     public void UdpListener()
     {
+      // Moved to another port before any traffic, it listens there.
       int port = FreePort();
-      Host h = Definition.Run("add l UDP Listener", "set l.Port " + port, "solve");
+      Host h = Definition.Run("add l UDP Listener", "set l.Port " + FreePort(), "solve", "set l.Port " + port, "solve");
       using (UdpClient peer = new UdpClient())
         peer.Send(Encoding.ASCII.GetBytes("ping 42"), 7, new IPEndPoint(IPAddress.Loopback, port));
       Thread.Sleep(200);
@@ -44,6 +45,10 @@ namespace Tests
       Assert.Equal(new object[] { "ping 42" }, h.Output("l.Data"));
       // Deleting the component closes its socket: the port is free again.
       h.Document.RemoveObject(h["l"], false);
+      using (UdpClient again = new UdpClient(new IPEndPoint(IPAddress.Any, port))) { }
+      // So does closing the document of a listener that received nothing.
+      port = FreePort();
+      Definition.Run("add l UDP Listener", "set l.Port " + port, "solve").Close();
       using (UdpClient again = new UdpClient(new IPEndPoint(IPAddress.Any, port))) { }
     }
 
@@ -71,6 +76,11 @@ namespace Tests
       h.Run("set l.Reset true");
       h.Run("solve");
       Assert.Equal(2, h.Output("l.Data").Count);
+      // Deleted before any traffic, a listener frees its port.
+      int port = FreePort();
+      h = Definition.Run("add l OSC Listener", "set l.Port " + port, "solve");
+      h.Document.RemoveObject(h["l"], false);
+      using (UdpClient again = new UdpClient(new IPEndPoint(IPAddress.Any, port))) { }
     }
 
     [Fact]

@@ -19,13 +19,14 @@ using MediaIO = C_talvino_media.MediaIO;
 namespace Firefly_X
 {
     /// <summary>
-    /// Starts a video file through the media library when Start is true; this method writes nothing
-    /// to the Bmp output.
+    /// Starts a video file through the media library when Start is true, and puts the player's
+    /// current frame on the Bmp output.
     /// </summary>
     public class Load_Video_File : GH_Component
     {
 
         private Firefly_Bitmap theBitmap = new Firefly_Bitmap();
+        private string vpath;
 
 
         public Load_Video_File()
@@ -52,10 +53,23 @@ namespace Firefly_X
             // Nothing happens unless both the path and the Start flag arrive.
             if (DA.GetData(0,ref thePath) && DA.GetData(1,ref StartVideo))
             {
-                // Every solve with Start true calls StartVideoFile again, while a false Start
-                // makes no call at all.
+                // The file is started once, unless the player stops or the path changes, while a
+                // false Start makes no call at all.
                 if(StartVideo)
-                    MediaIO.VideoIn.StartVideoFile(thePath);
+                {
+                    VideoIN thevideo = VideoIN.TheVideoIN;
+                    if (!thevideo.IsVideoCapturing || thePath != vpath)
+                    {
+                        MediaIO.VideoIn.StartVideoFile(thePath);
+                        vpath = thePath;
+                    }
+                    if (thevideo.NeedUpdate)
+                    {
+                        thevideo.UpdateFrame(true);
+                        theBitmap.BuildFromVideo(thevideo);
+                    }
+                    DA.SetData(0, theBitmap);
+                }
             }
         }
         public override Guid ComponentGuid

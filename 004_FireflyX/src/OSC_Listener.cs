@@ -107,7 +107,6 @@ namespace Firefly_X
             {
                 if (udpSock!=null)
                 {
-                    udpSock.Shutdown(System.Net.Sockets.SocketShutdown.Both);
                     udpSock.Close();
                 }
                 udpSock = null;

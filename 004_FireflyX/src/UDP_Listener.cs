@@ -56,14 +56,13 @@ namespace Firefly_X
 
 
         /// <summary>
-        /// Shutdown and Close free the port so a later bind can reuse it. StartListener calls this
+        /// Close frees the port so a later bind can reuse it. StartListener calls this
         /// while holding the lock on buffer; that lock is re-entrant, so this does not block.
         /// </summary>
         private void DestroySocket(){
           theMessage = "";
           lock (buffer) {
             if (udpSock != null) {
-              udpSock.Shutdown( SocketShutdown.Both );
               udpSock.Close();
             }
             udpSock = null;
