@@ -81,6 +81,19 @@ namespace Tests
       c += ");\r\n";
     }
 
+    /// <summary>A call of a function nested in a call of the same function.</summary>
+    private static void Nest(C_codefunctionmanager m, ref string c, string name, string inner, string outer)
+    {
+      c += "  printf(\"%g \", ";
+      m.StartFunctionCall(name, ref c);
+      m.StartFunctionCall(name, ref c);
+      c += inner;
+      m.EndFunctionCall(ref c);
+      c += outer;
+      m.EndFunctionCall(ref c);
+      c += ");\r\n";
+    }
+
     [Fact]
     public void CodeFunctions()
     {
@@ -99,17 +112,24 @@ namespace Tests
       Call(m, ref calls, "Fader_One_Way", 0, "10,20,1000,1000");
       Call(m, ref calls, "Fader_Two_Way", 0, "10,20,500,500,500,500");
       Call(m, ref calls, "Binary_Blink", 0, "1000,true,true");
+      // A sketch's loop: a stop watch started at 3250 and 4300 ms and stopped at 3600 and 5000 adds
+      // up its runs, and nested smoothing calls each keep their own state.
+      string loop = "";
+      Call(m, ref loop, "Stop_Watch", 0, "s,false");
+      Nest(m, ref loop, "Smoothing_Temporal", "100,0.9", ",0.5");
+      Nest(m, ref loop, "Smoothing_Moving_Average", "100,2", ",2");
       string c = "#include <stdio.h>\r\n#include \"FFCasts.h\"\r\n";
       m.AddIncludedFunctionCode(ref c);
       c += "int main() {\r\n";
       m.AddFunctionSetUpCode(ref c);
-      c += "  now_ms = 3000;\r\n" + calls + "  return 0;\r\n}\r\n";
+      c += "  now_ms = 3000;\r\n" + calls + "  unsigned long times[] = { 3250, 3600, 4300, 5000 };\r\n" +
+        "  for (int i = 0; i < 4; i++) {\r\n  now_ms = times[i];\r\n  boolean s = i % 2 == 0;\r\n" + loop + "  }\r\n  return 0;\r\n}\r\n";
       // Each body once, however many calls.
       Assert.Equal(1, c.Split(new[] { "boolean AND_Flip_Flop(" }, StringSplitOptions.None).Length - 1);
       string folder = Definition.Folder(), file = Path.Combine(folder, "calls.cpp");
       File.WriteAllText(file, c);
       File.Copy(Definition.Root("004_FireflyX", "src", "Resources", "FFCasts.h"), Path.Combine(folder, "FFCasts.h"));
-      Assert.Equal("1 1 0 1 0 1 0 10 10 1 ", Gpp(file, true));
+      Assert.Equal("1 1 0 1 0 1 0 10 10 1 0 5 25 350 12 75 350 19.55 100 1050 26.97 100 ", Gpp(file, true));
     }
   }
 }

@@ -26,10 +26,10 @@ namespace Firefly_X{
             // The counter goes up whichever output the base routed to, so both outputs share one
             // numbering.
             base.StartFunctionCall(ref _c, _p);
-            counter++;
+            m_calls.Push(counter++);
         }
         public override void EndFunctionCall(ref string _c) {
-            string counter1 = (counter - 1) + "";
+            string counter1 = m_calls.Pop() + "";
             _c = _c + ", &AND_FlipFlop_CurrentVal_" + counter1;
             base.EndFunctionCall(ref _c);
         }

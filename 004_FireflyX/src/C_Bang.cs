@@ -24,10 +24,10 @@ namespace Firefly_X{
         public override void StartFunctionCall(ref string _c, params object[] _p) {
             // The counter goes up whether or not the base routed to a sub-function.
             base.StartFunctionCall(ref _c, _p);
-            counter++;
+            m_calls.Push(counter++);
         }
         public override void EndFunctionCall(ref string _c) {
-            string counter1 = (counter - 1) + "";
+            string counter1 = m_calls.Pop() + "";
             _c = _c + ", &BangSet_" + counter1;
             base.EndFunctionCall(ref _c);
         }

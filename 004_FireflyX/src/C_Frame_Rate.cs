@@ -24,10 +24,10 @@ namespace Firefly_X{
         }
         public override void StartFunctionCall(ref string _c, params object[] _p) {
             base.StartFunctionCall(ref _c, _p);
-            counter++;
+            m_calls.Push(counter++);
         }
         public override void EndFunctionCall(ref string _c) {
-            string counter1 = (counter - 1) + "";
+            string counter1 = m_calls.Pop() + "";
             // No leading comma, unlike the other functions, so the pointer follows whatever was
             // written after the open parenthesis.
             _c = _c + "&FrameRate_StartTime_" + counter1;

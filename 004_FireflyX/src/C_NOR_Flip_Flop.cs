@@ -25,10 +25,10 @@ namespace Firefly_X{
         public override void StartFunctionCall(ref string _c, params object[] _p) {
             // The counter goes up for either output, so both outputs share a single numbering.
             base.StartFunctionCall(ref _c, _p);
-            counter++;
+            m_calls.Push(counter++);
         }
         public override void EndFunctionCall(ref string _c) {
-            string counter1 = (counter - 1) + "";
+            string counter1 = m_calls.Pop() + "";
             _c = _c + ", &NOR_FlipFlop_CurrentVal_" + counter1;
             base.EndFunctionCall(ref _c);
         }

@@ -26,10 +26,10 @@ namespace Firefly_X{
         }
         public override void StartFunctionCall(ref string _c, params object[] _p){
             base.StartFunctionCall(ref _c, _p);
-            counter++;
+            m_calls.Push(counter++);
         }
         public override void EndFunctionCall(ref string _c){
-            string counter1 = (counter-1) + "";
+            string counter1 = m_calls.Pop() + "";
             // The count pointer comes before the previous-state pointer; the board function must
             // take them in this order.
             _c = _c + ", &StateCount_" + counter1 + ",&StatePrevious_" + counter1;

@@ -29,10 +29,10 @@ namespace Firefly_X{
         }
         public override void StartFunctionCall(ref string _c, params object[] _p){
             base.StartFunctionCall(ref _c, _p);
-            counter++;
+            m_calls.Push(counter++);
         }
         public override void EndFunctionCall(ref string _c){
-            string counter1 = (counter-1) + "";
+            string counter1 = m_calls.Pop() + "";
             // Argument order is InitialTime, Previous, StartTime, ElapsedTime, which differs from
             // the declaration order and must match the board function's parameters.
             _c = _c + ", &StopWatch_InitialTime_" + counter1 + ", &StopWatch_Previous_" + counter1 

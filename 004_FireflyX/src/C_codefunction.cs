@@ -12,6 +12,11 @@ namespace Firefly_X{
         public bool m_moveupstream = true;
 
         protected bool m_isincluded = false;
+        /// <summary>
+        /// The index each open call was given when it started, innermost on top, so that a call
+        /// nested in a call of the same function keeps its own globals.
+        /// </summary>
+        protected System.Collections.Generic.Stack<int> m_calls = new System.Collections.Generic.Stack<int>();
         public virtual bool IsIncluded{
             get { return m_isincluded; }
         }

@@ -478,10 +478,11 @@ namespace Firefly_X
             _f.m_functioname = "Stop_Watch";
             AddFunction(_f);
             _f.m_functiondesc = "\r\n" + "//Stop_Watch Function: Elapsed time in milliseconds since the stop watch was started." + "\r\n";
-            // Times are only taken on a change of _s compared with the stored *_p. *_p is updated
-            // last, so the next call compares against this one. _r zeroes the elapsed value
-            // whatever _s is.
-            _f.m_code = _f.m_functiondesc + "unsigned long Stop_Watch(boolean _s, boolean _r, unsigned long *_t, boolean *_p, unsigned long *_t0, unsigned long *_et){\r\n  if(_s != *_p){\r\n    if (_s){\r\n      *_t0 = millis() - *_t;\r\n    }else if(!_s){\r\n      *_et = millis() - *_t + *_t0;\r\n    }\r\n  }\r\n  if (_r) *_et = 0;\r\n  *_p = _s;\r\n  return *_et;\r\n}\r\n";
+            // Times are only taken on a change of _s compared with the stored *_p: a start keeps
+            // the time in *_t0 and a stop adds the run to *_et, as the Stop Watch component does.
+            // *_p is updated last, so the next call compares against this one. _r zeroes the
+            // elapsed value whatever _s is.
+            _f.m_code = _f.m_functiondesc + "unsigned long Stop_Watch(boolean _s, boolean _r, unsigned long *_t, boolean *_p, unsigned long *_t0, unsigned long *_et){\r\n  if(_s != *_p){\r\n    if (_s){\r\n      *_t0 = millis();\r\n    }else if(!_s){\r\n      *_et = *_et + millis() - *_t0;\r\n    }\r\n  }\r\n  if (_r) *_et = 0;\r\n  *_p = _s;\r\n  return *_et;\r\n}\r\n";
 
             //_________________________________fade1function_________________________________//
             _f = new C_fade1function();

@@ -21,12 +21,10 @@ namespace Firefly_X{
         }
         public override void StartFunctionCall(ref string _c, params object[] _p){
             base.StartFunctionCall(ref _c, _p);
-            counter++;
+            m_calls.Push(counter++);
         }
         public override void EndFunctionCall(ref string _c){
-            // The counter was incremented at the start of the call, so counter - 1 is the current
-            // index.
-            string counter1 = (counter - 1) + "";
+            string counter1 = m_calls.Pop() + "";
             _c = _c + ", &Fader2_StartTime_" + counter1;
             base.EndFunctionCall(ref _c);
         }

@@ -49,12 +49,11 @@ namespace Firefly_X{
             }
             // Added even for the default, so every call has exactly one entry and the indexes stay
             // in step.
+            m_calls.Push(s_valnum.Count);
             s_valnum.Add(temp_i);
         }
         public override void EndFunctionCall(ref string _c){
-            // Refers to the most recently started smooth call, whose entry is the last one in the
-            // list.
-            int counter1 = s_valnum.Count-1;
+            int counter1 = m_calls.Pop();
             _c = _c + ", smoothlist_" + counter1 + ", &smoothindex_" + counter1 + ", &smoothtotal_" + counter1;
             base.EndFunctionCall(ref _c);
         }
