@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Grasshopper;
@@ -230,9 +231,12 @@ namespace Example
       }
     }
 
+    [DllImport("User32.dll")]
+    private static extern void SetKeyState(Keys key, bool down);
+
     public void Key(string key, bool down)
     {
-      GH_Keyboard.SetKeyState((Keys)Enum.Parse(typeof(Keys), key, true), down);
+      SetKeyState((Keys)Enum.Parse(typeof(Keys), key, true), down);
     }
 
     /// <summary>Answers the next dialog box that opens with the given result, as a user would.</summary>

@@ -22,9 +22,10 @@ namespace Firefly_X
     public class IsKeyPressed : GH_Component
     {
         /// <summary>
-        /// GetKeyState returns the key state as the host's keyboard reports it.
+        /// GetKeyState from user32 returns the key state as seen by the calling thread.
         /// </summary>
-        private static short GetKeyState(Keys vKey) { return Grasshopper.GUI.GH_Keyboard.GetKeyState(vKey); }
+        [DllImport("User32.dll")]
+        private static extern short GetKeyState(Keys vKey);
 
         public IsKeyPressed()
             : base("Is Key Pressed", "Pressed",
