@@ -56,6 +56,13 @@ namespace Tests
         // The hex built from the sketch is what the board now holds.
         byte[] hex = Hex(board.Folder + "/blink/blink.hex");
         Assert.Equal(hex, File.ReadAllBytes(board.Folder + "/flash.bin").Take(hex.Length));
+        // A sketch of one's own that uses delay() and Serial builds and uploads too.
+        Directory.CreateDirectory(board.Folder + "/tick");
+        File.WriteAllText(board.Folder + "/tick/tick.ino", "void setup() { Serial.begin(9600); }\nvoid loop() { Serial.println(millis()); delay(500); }\n");
+        foreach (string line in new[] { "set up.Path " + board.Folder + "/tick/tick.ino", "solve", "dialog OK", "click up 52 77" }) h.Run(line);
+        Assert.True(((ArduinoBake)h["up"]).procthread.Join(120000));
+        hex = Hex(board.Folder + "/tick/tick.hex");
+        Assert.Equal(hex, File.ReadAllBytes(board.Folder + "/flash.bin").Take(hex.Length));
         // The Board menu picks the microcontroller the next upload is built for.
         h.Run("menu up.Board Mega2560");
         Assert.Equal("atmega2560", ((ArduinoBake)h["up"]).FFMCU);

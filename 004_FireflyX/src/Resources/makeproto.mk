@@ -4,7 +4,7 @@
 # setting FIREFLY_$(FFCOMPORT) names.
 MSG_BEGIN = -------- begin $(FFTARGET) for $(FFMCU) --------
 FFVARIANT = $(FFARDUINODIR)/../../variants/$(if $(filter atmega2560 atmega1280,$(FFMCU)),mega,standard)
-FFCOREHEADERS = $(dir $(realpath $(FFARDUINODIR)/wiring.c))
+FFCOREHEADERS = $(dir $(realpath $(FFARDUINODIR)/WMath.cpp))
 FFPORT = $(or $(FIREFLY_$(FFCOMPORT)),$(FFCOMPORT))
 FFFLAGS = -mmcu=$(FFMCU) -DF_CPU=$(FFF_CPU)UL -DARDUINO=10807 -Os -w -ffunction-sections -fdata-sections \
 	-I. -I$(FFARDUINODIR) -I$(FFCOREHEADERS) -I$(FFVARIANT) -I$(FFLIBDIR)/Servo
