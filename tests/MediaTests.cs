@@ -41,6 +41,13 @@ namespace Tests
       Assert.False(h.Document.RunScheduledSolution());
       h.Run("click vp 190 155");
       Assert.Equal(new object[] { 255, 255, 0, 0 }, BottomRowRed(h));
+      // Each frame shows for its own time: tests/data/delays.gif is red, green and blue for 100, 500
+      // and 100 ms.
+      h = Definition.Run("add vp Video Player", "set vp.P " + Definition.Root("tests", "data", "delays.gif"),
+        "add parts Bitmap Decompose", "wire vp.B parts.Bmp", "solve");
+      Thread.Sleep(250);
+      h.Run("solve 1 1");
+      Assert.Equal(255, h.Output("parts.G")[0]);
     }
 
     [Fact]
