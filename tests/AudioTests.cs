@@ -89,6 +89,14 @@ namespace Tests
       double between = SoundIn.NoteBandVolume(51.5, 52.5);
       Assert.True(SoundIn.NoteBandVolume(48.5, 49.5) > 10 * between);
       Assert.True(SoundIn.NoteBandVolume(55.5, 56.5) > 10 * between);
+      // With Repeat, a 0.1 s tone plays over and over until Repeat turns off, then once more.
+      Environment.SetEnvironmentVariable("FIREFLY_SOUND_OUT", output = Path.GetTempFileName());
+      Host h = Definition.Run("add tone Tone Generator", "set tone.F 440", "set tone.D 0.1", "set tone.R true", "solve");
+      Thread.Sleep(500);
+      h.Run("set tone.R false");
+      h.Run("solve");
+      Wav.Read(output, out left, out right);
+      Assert.True(left.Length >= 6 * 4410);
     }
 
     [Fact]

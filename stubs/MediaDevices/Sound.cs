@@ -1,9 +1,11 @@
 // Stand-in for the default sound devices behind the media library. Capture plays the 16-bit PCM
 // WAV file that the setting FIREFLY_SOUND_IN names, looping, as if it came in live (silence when
-// unset); playback writes what it plays to the WAV file that FIREFLY_SOUND_OUT names.
+// unset); playback writes what is heard to the WAV file that FIREFLY_SOUND_OUT names.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 namespace MediaDevices
 {
@@ -52,13 +54,51 @@ namespace MediaDevices
     }
   }
 
+  /// <summary>
+  /// The playback device, one sound at a time: a sound plays until it ends, is stopped or another
+  /// is played; a looping one starts over until it is stopped. The file holds what was heard since
+  /// the setting last changed, and all of the sound playing now (one pass of a looping one).
+  /// </summary>
   public static class SoundPlayback
   {
+    private static readonly List<short> s_heard = new List<short>();
+    private static string s_path;
+    private static short[] s_frames;
+    private static int s_rate;
+    private static bool s_loop;
+    private static Stopwatch s_clock;
+
     /// <summary>Plays interleaved 16-bit stereo frames at the given rate.</summary>
     public static void Play(short[] frames, int sampleRate, bool loop)
     {
+      if (s_frames != null) Stop(s_frames);
+      s_frames = frames;
+      s_rate = sampleRate;
+      s_loop = loop;
+      s_clock = Stopwatch.StartNew();
+      Write(s_heard.Concat(frames));
+    }
+
+    /// <summary>Stops these frames, if they are playing.</summary>
+    public static void Stop(short[] frames)
+    {
+      if (frames == null || frames != s_frames) return;
+      long heard = s_clock.ElapsedTicks * s_rate / Stopwatch.Frequency * 2;
+      if (!s_loop) heard = Math.Min(heard, frames.Length);
+      for (long i = 0; i < heard; i++) s_heard.Add(frames[i % frames.Length]);
+      s_frames = null;
+      Write(s_heard);
+    }
+
+    private static void Write(IEnumerable<short> frames)
+    {
       string path = Environment.GetEnvironmentVariable("FIREFLY_SOUND_OUT");
-      if (!string.IsNullOrEmpty(path)) Wav.Write(path, frames, sampleRate);
+      if (path != s_path)
+      {
+        s_path = path;
+        s_heard.Clear();
+      }
+      if (!string.IsNullOrEmpty(path)) Wav.Write(path, frames.ToArray(), s_rate);
     }
   }
 

@@ -25,15 +25,18 @@ namespace C_talvino_media
             get { return m_duration; }
         }
 
+        private short[] m_playing;
+
         public unsafe void Play(bool _loop)
         {
-            short[] frames = new short[m_buffer->frames * 2];
-            for (int i = 0; i < frames.Length; i++) frames[i] = m_buffer->data[i];
-            SoundPlayback.Play(frames, SoundCapture.SampleRate, _loop);
+            m_playing = new short[m_buffer->frames * 2];
+            for (int i = 0; i < m_playing.Length; i++) m_playing[i] = m_buffer->data[i];
+            SoundPlayback.Play(m_playing, SoundCapture.SampleRate, _loop);
         }
 
         public void Stop()
         {
+            SoundPlayback.Stop(m_playing);
         }
 
         internal unsafe void Free()
