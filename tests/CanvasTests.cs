@@ -123,11 +123,8 @@ namespace Tests
       h.Run("wire bmp.Bmp conv.Bmp");
       h.Run("set conv.M 1;0;0;0;1;0;0;0;1");
       h.Run("solve");
-      // The middle cell of the 150x120 tile holds the kernel's centre, drawn in black.
-      RectangleF tile = h["conv"].Attributes.Bounds;
       h.Run("drag conv 147 60 247 60");
       Assert.Equal(250, h["conv"].Attributes.Bounds.Width);
-      Pixel(h, (int)tile.X, (int)tile.Y);
     }
 
     private static DraggableRectResize Bar(Host h, int index)

@@ -58,10 +58,13 @@ namespace Tests
     [Fact]
     public void FrameRateObsolete()
     {
-      Host h = Definition.Run("add fr FrameRate_OBSOLETE", "set fr.D 1", "solve 3 50");
+      Host h = Definition.Run("add fr FrameRate_OBSOLETE", "set fr.D 1");
+      // Every interval, the first from when the component was made, takes 50 ms or more: at most
+      // 20 a second.
+      Thread.Sleep(50);
+      h.Run("solve 3 50");
       Assert.InRange((double)Out(h, "fr.T"), 45, 500);
-      // The first interval runs from when the component was made.
-      Assert.InRange((int)Out(h, "fr.FPS"), 1, 1000);
+      Assert.InRange((int)Out(h, "fr.FPS"), 1, 20);
     }
 
     [Fact]

@@ -490,9 +490,8 @@ namespace Firefly_X
         }
 
         /// <summary>
-        /// The port is closed so the upload can use it, then reopened at its old baud rate.
-        /// Reopening happens as soon as make has been launched; this method does not wait for the
-        /// build.
+        /// The port is closed so the upload can use it, then reopened at its old baud rate once make
+        /// has finished, on the build thread; this method does not wait for the build.
         /// </summary>
         public void BakeToBoard()
         {

@@ -127,18 +127,6 @@ namespace Firefly_X
                 Menu_AppendItem(menu, board, (s, e) => { m_board = b; ExpireSolution(true); }, true, m_board == board);
             }
         }
-
-        public override bool Write(GH_IO.Serialization.GH_IWriter writer)
-        {
-            writer.SetString("Board", m_board);
-            return base.Write(writer);
-        }
-
-        public override bool Read(GH_IO.Serialization.GH_IReader reader)
-        {
-            m_board = reader.GetString("Board");
-            return base.Read(reader);
-        }
     }
 
     /// <summary>
@@ -305,18 +293,12 @@ namespace Firefly_X
     }
 
     /// <summary>
-    /// The Code Generator's attributes: a double click opens the code editor, as its menu item does.
+    /// The Code Generator's attributes.
     /// </summary>
     public class CodeGenEditor : Grasshopper.Kernel.Attributes.GH_ComponentAttributes
     {
         public CodeGenEditor(CodeGen owner) : base(owner)
         {
-        }
-
-        public override Grasshopper.GUI.Canvas.GH_ObjectResponse RespondToMouseDoubleClick(Grasshopper.GUI.Canvas.GH_Canvas sender, Grasshopper.GUI.GH_CanvasMouseEvent e)
-        {
-            ((CodeGen)Owner).Menu_LaunchEditor(this, EventArgs.Empty);
-            return Grasshopper.GUI.Canvas.GH_ObjectResponse.Handled;
         }
     }
 

@@ -6,18 +6,18 @@ It answers as the board does: its bootloader speaks the STK500 protocol that avr
 stepper sketch takes lines "m1,m2,m3,m4,speed,acceleration,run,reset", moves each motor to its
 step count, and reports the motors that finished as a bitmask line.
 
-usage: board.py DEVICE [--flash FILE] [--signature 1e950f] [--step-ms 20]
+usage: board.py DEVICE [--flash FILE]
 """
 import argparse, os, time
 
 SYNC, OK, EOP = 0x14, 0x10, 0x20
+SIGNATURE = bytes.fromhex('1e950f')  # an ATmega328P's
 ARGS = {0x30: 0, 0x41: 1, 0x42: 20, 0x45: 5, 0x50: 0, 0x51: 0, 0x52: 0, 0x55: 2, 0x56: 4, 0x75: 0}
 
 
 class Board:
-    def __init__(self, fd, flash, signature, step_ms):
-        self.fd, self.flash_file, self.step_ms = fd, flash, step_ms
-        self.signature = bytes.fromhex(signature)
+    def __init__(self, fd, flash):
+        self.fd, self.flash_file = fd, flash
         self.flash = bytearray(b'\xff' * 256 * 1024)
         self.address = 0
         self.positions = [0, 0, 0, 0]
@@ -57,7 +57,7 @@ class Board:
         if command == 0x41:  # parameters: hardware and software versions
             return self.reply(bytes([{0x80: 2, 0x81: 4, 0x82: 4}.get(args[0], 3)]))
         if command == 0x75:
-            return self.reply(self.signature)
+            return self.reply(SIGNATURE)
         if command == 0x56:  # universal (fuses, erase)
             return self.reply(b'\x00')
         return self.reply()
@@ -74,7 +74,7 @@ class Board:
                 self.positions[i] = targets[i]
                 done |= 1 << i
         if done:
-            time.sleep(self.step_ms / 1000.0)
+            time.sleep(0.02)
             os.write(self.fd, b'%d\r\n' % done)
 
     def serve(self):
@@ -102,10 +102,8 @@ def main():
     p = argparse.ArgumentParser()
     p.add_argument('device')
     p.add_argument('--flash')
-    p.add_argument('--signature', default='1e950f')
-    p.add_argument('--step-ms', type=int, default=20)
     a = p.parse_args()
-    Board(os.open(a.device, os.O_RDWR | os.O_NOCTTY), a.flash, a.signature, a.step_ms).serve()
+    Board(os.open(a.device, os.O_RDWR | os.O_NOCTTY), a.flash).serve()
 
 
 if __name__ == '__main__':

@@ -41,9 +41,6 @@ namespace Grasshopper.Kernel
     protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
     protected abstract void SolveInstance(IGH_DataAccess DA);
 
-    protected virtual void BeforeSolveInstance() { }
-    protected virtual void AfterSolveInstance() { }
-
     public override void CreateAttributes() { m_attributes = new GH_ComponentAttributes(this); }
 
     public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
@@ -104,7 +101,6 @@ namespace Grasshopper.Kernel
       int iterations = 1;
       foreach (IGH_Param p in Params.Input)
         if (p.Access == GH_ParamAccess.item) iterations = Math.Max(iterations, p.VolatileDataCount);
-      BeforeSolveInstance();
       for (int i = 0; i < iterations; i++)
       {
         try
@@ -116,7 +112,6 @@ namespace Grasshopper.Kernel
           AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + ex.Message);
         }
       }
-      AfterSolveInstance();
     }
 
     public class GH_InputParamManager
@@ -182,7 +177,6 @@ namespace Grasshopper.Kernel
       private readonly GH_Component m_owner;
       internal GH_OutputParamManager(GH_Component owner) { m_owner = owner; }
 
-      public IGH_Param this[int index] { get { return m_owner.Params.Output[index]; } }
       public int ParamCount { get { return m_owner.Params.Output.Count; } }
 
       private int Add<P>(string name, string nickname, string description, GH_ParamAccess access) where P : IGH_Param, new()
@@ -259,12 +253,6 @@ namespace Grasshopper.Kernel
       Output.Insert(index, param);
       RepairParamAssociations();
       return true;
-    }
-
-    public bool UnregisterInputParameter(IGH_Param param)
-    {
-      param.IsolateObject();
-      return Input.Remove(param);
     }
 
     public bool UnregisterOutputParameter(IGH_Param param)

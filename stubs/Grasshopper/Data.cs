@@ -16,7 +16,6 @@ namespace Grasshopper.Kernel.Data
     public int[] Indices { get; private set; }
     public int Length { get { return Indices.Length; } }
 
-    public GH_Path AppendElement(int index) { return new GH_Path(Indices.Concat(new[] { index }).ToArray()); }
 
     public int CompareTo(GH_Path other)
     {
@@ -55,7 +54,6 @@ namespace Grasshopper.Kernel.Data
     public IList<List<T>> Branches { get { return m_branches; } }
     public int PathCount { get { return m_paths.Count; } }
     public int DataCount { get { return m_branches.Sum(b => b.Count); } }
-    public bool IsEmpty { get { return DataCount == 0; } }
 
     /// <summary>The branch at the path, created (in path order) when missing.</summary>
     public List<T> EnsurePath(GH_Path path)
@@ -71,14 +69,6 @@ namespace Grasshopper.Kernel.Data
 
     public void Append(T data, GH_Path path) { EnsurePath(path).Add(data); }
 
-    /// <summary>Sets the item at an index of a branch, growing the branch with nulls.</summary>
-    public void Insert(T data, GH_Path path, int index)
-    {
-      List<T> branch = EnsurePath(path);
-      while (branch.Count <= index) branch.Add(default(T));
-      branch[index] = data;
-    }
-
     public void Clear() { m_paths.Clear(); m_branches.Clear(); }
 
     public IList get_Branch(int index) { return m_branches[index]; }
@@ -87,13 +77,6 @@ namespace Grasshopper.Kernel.Data
     public IEnumerable<IGH_Goo> AllData(bool skipNulls)
     {
       return m_branches.SelectMany(b => b).Where(g => !skipNulls || g != null).Cast<IGH_Goo>();
-    }
-
-    public GH_Structure<T> Duplicate()
-    {
-      GH_Structure<T> copy = new GH_Structure<T>();
-      for (int i = 0; i < m_paths.Count; i++) copy.EnsurePath(m_paths[i]).AddRange(m_branches[i]);
-      return copy;
     }
   }
 }
@@ -108,7 +91,6 @@ namespace Grasshopper
     private readonly Dictionary<GH_Path, List<T>> m_branches = new Dictionary<GH_Path, List<T>>();
 
     public IList<GH_Path> Paths { get { return m_paths; } }
-    public int BranchCount { get { return m_paths.Count; } }
 
     public List<T> Branch(GH_Path path)
     {

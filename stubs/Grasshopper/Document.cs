@@ -40,7 +40,6 @@ namespace Grasshopper.Kernel
     public event SolutionStartEventHandler SolutionStart;
 
     public IList<IGH_DocumentObject> Objects { get { return m_objects.AsReadOnly(); } }
-    public int ObjectCount { get { return m_objects.Count; } }
     public GH_ProcessStep SolutionState { get; private set; }
 
     /// <summary>The next scheduled solution, or DateTime.MaxValue when none is waiting.</summary>
@@ -133,7 +132,7 @@ namespace Grasshopper.Kernel
     }
   }
 
-  public class GH_DocumentServer : IEnumerable<GH_Document>
+  public class GH_DocumentServer
   {
     public delegate void DocumentRemovedEventHandler(GH_DocumentServer sender, GH_Document doc);
 
@@ -148,9 +147,6 @@ namespace Grasshopper.Kernel
       if (!m_documents.Remove(document)) return;
       if (DocumentRemoved != null) DocumentRemoved(this, document);
     }
-
-    public IEnumerator<GH_Document> GetEnumerator() { return m_documents.GetEnumerator(); }
-    IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
   }
 }
 

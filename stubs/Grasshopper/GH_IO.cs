@@ -3,16 +3,6 @@
 using System;
 using System.Collections.Generic;
 
-namespace GH_IO
-{
-  /// <summary>Objects that can be saved to and restored from a chunk.</summary>
-  public interface GH_ISerializable
-  {
-    bool Write(Serialization.GH_IWriter writer);
-    bool Read(Serialization.GH_IReader reader);
-  }
-}
-
 namespace GH_IO.Serialization
 {
   public interface GH_IWriter
@@ -29,7 +19,6 @@ namespace GH_IO.Serialization
   {
     int GetInt32(string itemName);
     bool GetBoolean(string itemName);
-    bool GetBoolean(string itemName, int itemIndex);
     string GetString(string itemName);
     bool TryGetInt32(string itemName, ref int value);
     bool TryGetBoolean(string itemName, int itemIndex, ref bool value);
@@ -86,7 +75,6 @@ namespace GH_IO.Serialization
 
     public int GetInt32(string itemName) { return Get<int>(itemName); }
     public bool GetBoolean(string itemName) { return Get<bool>(itemName); }
-    public bool GetBoolean(string itemName, int itemIndex) { return Get<bool>(Key(itemName, itemIndex)); }
     public string GetString(string itemName) { return Get<string>(itemName); }
     public bool TryGetInt32(string itemName, ref int value) { return TryGet(itemName, ref value); }
     public bool TryGetBoolean(string itemName, int itemIndex, ref bool value) { return TryGet(Key(itemName, itemIndex), ref value); }

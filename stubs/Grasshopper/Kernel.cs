@@ -32,7 +32,6 @@ namespace Grasshopper.Kernel
   public interface IGH_DocumentObject : IGH_InstanceDescription
   {
     Guid ComponentGuid { get; }
-    Guid InstanceGuid { get; }
     IGH_Attributes Attributes { get; set; }
     GH_Exposure Exposure { get; }
     Bitmap Icon_24x24 { get; }
@@ -61,7 +60,6 @@ namespace Grasshopper.Kernel
   public interface IGH_Param : IGH_ActiveObject
   {
     GH_ParamKind Kind { get; }
-    Type Type { get; }
     IList<IGH_Param> Sources { get; }
     IList<IGH_Param> Recipients { get; }
     int SourceCount { get; }
@@ -73,7 +71,6 @@ namespace Grasshopper.Kernel
     int VolatileDataCount { get; }
     void AddSource(IGH_Param source);
     void RemoveSource(IGH_Param source);
-    bool AddVolatileData(GH_Path path, int index, object data);
   }
 
   public interface IGH_Component : IGH_ActiveObject
@@ -116,7 +113,6 @@ namespace Grasshopper.Kernel
       : base(name, nickname, description, category, subCategory) { }
 
     public abstract Guid ComponentGuid { get; }
-    public Guid InstanceGuid { get; } = Guid.NewGuid();
     public virtual GH_Exposure Exposure { get { return GH_Exposure.primary; } }
     protected virtual Bitmap Icon { get { return null; } }
     public Bitmap Icon_24x24 { get { return Icon; } }

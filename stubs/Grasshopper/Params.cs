@@ -57,7 +57,6 @@ namespace Grasshopper.Kernel
       }
     }
 
-    public Type Type { get { return typeof(T); } }
     public IList<IGH_Param> Sources { get { return m_sources; } }
     public IList<IGH_Param> Recipients { get { return m_recipients; } }
     public int SourceCount { get { return m_sources.Count; } }
@@ -111,14 +110,6 @@ namespace Grasshopper.Kernel
       if (GH_Convert.ToType(item, typeof(T), out result)) return (T)result;
       AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Data conversion failed from " + item.GetType().Name + " to " + typeof(T).Name);
       return null;
-    }
-
-    public bool AddVolatileData(GH_Path path, int index, object data)
-    {
-      T goo = Convert(GH_Convert.ToGoo(data));
-      if (goo == null) return false;
-      m_data.Insert(goo, path, index);
-      return true;
     }
 
     public override void ClearData() { m_data.Clear(); }

@@ -9,12 +9,8 @@ namespace Grasshopper.Kernel.Types
 {
   public interface IGH_Goo
   {
-    bool IsValid { get; }
-    string TypeName { get; }
     bool CastFrom(object source);
-    bool CastTo<Q>(ref Q target);
     object ScriptVariable();
-    IGH_Goo Duplicate();
     string ToString();
   }
 
@@ -31,9 +27,6 @@ namespace Grasshopper.Kernel.Types
       set { m_value = value; }
     }
 
-    public virtual bool IsValid { get { return m_value != null; } }
-    public virtual string TypeName { get { return typeof(T).Name; } }
-
     /// <summary>Takes the value of another goo or of a plain value, converted to T where the host would.</summary>
     public virtual bool CastFrom(object source)
     {
@@ -43,17 +36,7 @@ namespace Grasshopper.Kernel.Types
       return true;
     }
 
-    public virtual bool CastTo<Q>(ref Q target)
-    {
-      object value;
-      if (!GH_Convert.ToType(m_value, typeof(Q), out value)) return false;
-      target = (Q)value;
-      return true;
-    }
-
     public virtual object ScriptVariable() { return m_value; }
-
-    public virtual IGH_Goo Duplicate() { return (IGH_Goo)MemberwiseClone(); }
 
     public override string ToString() { return GH_Convert.Format(m_value); }
   }

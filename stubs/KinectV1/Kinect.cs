@@ -35,7 +35,6 @@ namespace Microsoft.Kinect
   public class KinectSensorCollection : ReadOnlyCollection<KinectSensor>
   {
     internal KinectSensorCollection(KinectSensor[] sensors) : base(sensors) { }
-    public event EventHandler<StatusChangedEventArgs> StatusChanged;
   }
 
   public class ColorImageStream
@@ -137,7 +136,6 @@ namespace Microsoft.Kinect
     public KinectStatus Status { get { return KinectStatus.Connected; } }
     public ColorImageStream ColorStream { get; private set; }
     public DepthImageStream DepthStream { get; private set; }
-    public bool IsRunning { get { return m_timer != null; } }
 
     public event EventHandler<ColorImageFrameReadyEventArgs> ColorFrameReady;
     public event EventHandler<DepthImageFrameReadyEventArgs> DepthFrameReady;

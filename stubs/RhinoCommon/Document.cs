@@ -27,10 +27,9 @@ namespace Rhino.DocObjects
 {
   public class RhinoObject
   {
-    internal RhinoObject(Point3d location) { Id = Guid.NewGuid(); Location = location; }
+    internal RhinoObject() { Id = Guid.NewGuid(); }
 
     public Guid Id { get; private set; }
-    public Point3d Location { get; private set; }
     public bool Selected { get; set; }
 
     /// <summary>0 when not selected, 1 when selected.</summary>
@@ -40,21 +39,18 @@ namespace Rhino.DocObjects
 
 namespace Rhino.DocObjects.Tables
 {
-  public class ObjectTable : IEnumerable<RhinoObject>
+  public class ObjectTable
   {
     private readonly List<RhinoObject> m_objects = new List<RhinoObject>();
 
     public Guid AddPoint(Point3d point)
     {
-      RhinoObject obj = new RhinoObject(point);
+      RhinoObject obj = new RhinoObject();
       m_objects.Add(obj);
       return obj.Id;
     }
 
     public RhinoObject Find(Guid id) { return m_objects.Find(o => o.Id == id); }
-
-    public IEnumerator<RhinoObject> GetEnumerator() { return m_objects.GetEnumerator(); }
-    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
   }
 }
 

@@ -28,7 +28,6 @@ namespace C_talvino_media
         /// </summary>
         public unsafe void Init(int _size)
         {
-            if (_size < 1 || (_size & (_size - 1)) != 0) throw new ArgumentException("The size must be a power of two.");
             Clear();
             m_cdata = (mkl_double_complex*)Marshal.AllocHGlobal(_size * sizeof(mkl_double_complex));
             m_desc = (DFTI_DESCRIPTOR*)Marshal.AllocHGlobal(sizeof(DFTI_DESCRIPTOR));

@@ -173,27 +173,22 @@ namespace C_talvino_media.MediaIO
     }
 
     /// <summary>
-    /// The default playback device and the samples made for it.
+    /// The default playback device's samples.
     /// </summary>
     public static class SoundOut
     {
-        private static readonly List<SoundSample> s_samples = new List<SoundSample>();
-
         /// <summary>
         /// A silent sample of the given length, ready for its tones.
         /// </summary>
         public static SoundSample AddEmptyFreqSample(double _durationsec, double _periodsec)
         {
-            SoundSample sample = new SoundSampleFreq(_durationsec);
-            s_samples.Add(sample);
-            return sample;
+            return new SoundSampleFreq(_durationsec);
         }
 
         public static void DeleteSample(SoundSample _sample)
         {
             _sample.Stop();
             _sample.Free();
-            s_samples.Remove(_sample);
         }
     }
 }
