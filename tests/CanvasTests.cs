@@ -59,6 +59,12 @@ namespace Tests
         Assert.Equal(Color.Blue.ToArgb(), saved.GetPixel(0, 0).ToArgb());
         Assert.Equal(Color.Lime.ToArgb(), saved.GetPixel(1, 1).ToArgb());
       }
+      // A name no picture format takes is reported, and the next solve goes on as before.
+      h.Run("set snap.Name shot.xyz");
+      h.Run("click snap 215 155");
+      Assert.Contains(h.Print("snap"), l => l.StartsWith("snap Warning:"));
+      h.Run("solve 1 1");
+      Assert.Single(h.Output("snap.Bmp"));
     }
 
     private static Host Sequence(string component, string folder)
@@ -113,6 +119,7 @@ namespace Tests
       Assert.Equal(new object[] { 10, 20, 255 }, h.Output("parts.R").ToArray());
       h.Run("drag tl 120 177 120 277");
       Assert.Equal(280, h["tl"].Attributes.Bounds.Height);
+      Definition.NotABitmap("Additive Time Lapse");
     }
 
     [Fact]

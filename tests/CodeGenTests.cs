@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Example;
 using Firefly_X;
 using Grasshopper.Kernel.Types;
@@ -59,6 +61,19 @@ namespace Tests
       Assert.Equal(code, File.ReadAllText(sketch));
       Assert.Contains("struct Interval", File.ReadAllText(Path.Combine(folder, "my_sketch", "FFCasts.h")));
       Gpp(sketch, false);
+      // A culture with decimal commas still writes decimal points.
+      CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+      Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+      try
+      {
+        h.Run("set slider 0.5");
+        h.Run("solve");
+        Assert.Contains("Smoothing_Temporal(0.5,0.9, &", (string)h.Output("cg.Code")[0]);
+      }
+      finally
+      {
+        Thread.CurrentThread.CurrentCulture = culture;
+      }
     }
 
     [Fact]
@@ -118,6 +133,12 @@ namespace Tests
       Call(m, ref loop, "Stop_Watch", 0, "s,false");
       Nest(m, ref loop, "Smoothing_Temporal", "100,0.9", ",0.5");
       Nest(m, ref loop, "Smoothing_Moving_Average", "100,2", ",2");
+      // A Smoothing component that has not solved yet takes its window from N as set.
+      Smoothing unsolved = new Smoothing();
+      ((Grasshopper.Kernel.Parameters.Param_Integer)unsolved.Params.Input[1]).SetPersistentData(3);
+      string window = "";
+      m.StartFunctionCall("Smoothing_Moving_Average", ref window, unsolved);
+      m.EndFunctionCall(ref window);
       string c = "#include <stdio.h>\r\n#include \"FFCasts.h\"\r\n";
       m.AddIncludedFunctionCode(ref c);
       c += "int main() {\r\n";
@@ -126,6 +147,7 @@ namespace Tests
         "  for (int i = 0; i < 4; i++) {\r\n  now_ms = times[i];\r\n  boolean s = i % 2 == 0;\r\n" + loop + "  }\r\n  return 0;\r\n}\r\n";
       // Each body once, however many calls.
       Assert.Equal(1, c.Split(new[] { "boolean AND_Flip_Flop(" }, StringSplitOptions.None).Length - 1);
+      Assert.Contains("double smoothlist_2[3];", c);
       string folder = Definition.Folder(), file = Path.Combine(folder, "calls.cpp");
       File.WriteAllText(file, c);
       File.Copy(Definition.Root("004_FireflyX", "src", "Resources", "FFCasts.h"), Path.Combine(folder, "FFCasts.h"));

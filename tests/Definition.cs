@@ -51,5 +51,12 @@ namespace Tests
       foreach (string line in lines) host.Run(line);
       return host;
     }
+
+    /// <summary>A number where the bitmap goes: the component warns, and its solve does not fail.</summary>
+    public static void NotABitmap(string component)
+    {
+      Host h = Run("add c " + component, "set c.Bmp 5", "solve");
+      Assert.Contains("c Warning: Specified cast is not valid.", h.Print("c"));
+    }
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -56,13 +57,20 @@ namespace Tests
         // The hex built from the sketch is what the board now holds.
         byte[] hex = Hex(board.Folder + "/blink/blink.hex");
         Assert.Equal(hex, File.ReadAllBytes(board.Folder + "/flash.bin").Take(hex.Length));
-        // A sketch of one's own that uses delay() and Serial builds and uploads too.
-        Directory.CreateDirectory(board.Folder + "/tick");
-        File.WriteAllText(board.Folder + "/tick/tick.ino", "void setup() { Serial.begin(9600); }\nvoid loop() { Serial.println(millis()); delay(500); }\n");
-        foreach (string line in new[] { "set up.Path " + board.Folder + "/tick/tick.ino", "solve", "dialog OK", "click up 52 77" }) h.Run(line);
+        // A sketch of one's own that uses delay() and Serial builds and uploads too, from a folder
+        // of another name: it is built in a folder of its own name.
+        File.WriteAllText(board.Folder + "/tick.ino", "void setup() { Serial.begin(9600); }\nvoid loop() { Serial.println(millis()); delay(500); }\n");
+        foreach (string line in new[] { "set up.Path " + board.Folder + "/tick.ino", "solve", "dialog OK", "click up 52 77" }) h.Run(line);
         Assert.True(((ArduinoBake)h["up"]).procthread.Join(120000));
         hex = Hex(board.Folder + "/tick/tick.hex");
         Assert.Equal(hex, File.ReadAllBytes(board.Folder + "/flash.bin").Take(hex.Length));
+        // Without make on the path, the upload says so.
+        string path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", "/usr/bin:/bin");
+        foreach (string line in new[] { "solve", "dialog OK", "click up 52 77" }) h.Run(line);
+        Assert.True(((ArduinoBake)h["up"]).procthread.Join(120000));
+        Environment.SetEnvironmentVariable("PATH", path);
+        Assert.Contains(h.Print("up"), l => l.StartsWith("up Error:"));
         // The Board menu picks the microcontroller the next upload is built for.
         h.Run("menu up.Board Mega2560");
         Assert.Equal("atmega2560", ((ArduinoBake)h["up"]).FFMCU);
@@ -85,6 +93,10 @@ namespace Tests
           h.Document.RunScheduledSolution();
         }
         Assert.Equal(new object[] { "200,50,0,0,1000,100,1,0" }, h.Output("q.Out"));
+        // A garbled report moves no motor, and the stream goes on.
+        Firefly.Module1.GetAPort("COM3").SharedStoredValue = "1x";
+        h.Run("solve 1 1");
+        Assert.Single(h.Output("q.Out"));
       }
     }
 
@@ -93,6 +105,16 @@ namespace Tests
     {
       Host h = Definition.Run("add q QuadStepper_Setup_OBSOLETE", "set q.M1 1600", "solve");
       Assert.Equal(new object[] { "1600,0,0,0,1000,100,1,0" }, h.Output("q.S"));
+    }
+
+    /// <summary>The component saved, and read back in a new document, as a saved file is opened.</summary>
+    private static Host Reopened(Host h, string name, string component)
+    {
+      GH_LooseChunk chunk = new GH_LooseChunk(name);
+      h[name].Write(chunk);
+      Host again = Definition.Run("add " + name + " " + component);
+      again[name].Read(chunk);
+      return again;
     }
 
     [Fact]
@@ -106,6 +128,11 @@ namespace Tests
       h.Run("set q.N2 -200");
       h.Run("solve");
       Assert.Equal(new object[] { "1600,-200,0,0,1000,100,1,0" }, h.Output("q.S"));
+      // Saved with two motors, it reads back with two.
+      Host again = Reopened(h, "q", "QuadStepper_AngleSetup_OBSOLETE");
+      again.Run("set q.N2 -200");
+      again.Run("solve");
+      Assert.Equal(new object[] { "0,-200,0,0,1000,100,1,0" }, again.Output("q.S"));
     }
 
     [Fact]
@@ -119,14 +146,15 @@ namespace Tests
       h.Run("solve");
       Assert.Equal(new object[] { "1,1200" }, h.Output("s.S"));
       // Saved in Steps mode, it reads back in Steps mode.
-      GH_LooseChunk chunk = new GH_LooseChunk("s");
-      h["s"].Write(chunk);
-      Host again = Definition.Run("add s Stepper Angle Setup");
-      again["s"].Read(chunk);
+      Host again = Reopened(h, "s", "Stepper Angle Setup");
       again.Run("set s.D 1600");
       again.Run("solve");
       Assert.Equal(new object[] { "1,1600" }, again.Output("s.S"));
-      // The Input bar under the component opens the same choices.
+      // The Input bar under the component is drawn over its body, and opens the same choices.
+      string file = Path.Combine(Definition.Folder(), "stepper.png");
+      again.Run("render " + file);
+      RectangleF bounds = again["s"].Attributes.Bounds;
+      using (Bitmap picture = new Bitmap(file)) Assert.True(picture.GetPixel((int)bounds.X + 8, (int)bounds.Bottom - 8).R < 64);
       again.Run("click s 10 " + (again["s"].Attributes.Bounds.Height - 5));
     }
 

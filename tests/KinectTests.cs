@@ -51,6 +51,15 @@ namespace Tests
       return h;
     }
 
+    /// <summary>Deletes the stream and brings it back with its wire, as an undo does, then solves all.</summary>
+    private static void Undelete(Host h)
+    {
+      h.Run("delete k");
+      h.Document.AddObject(h["k"], false);
+      h.Run("wire k.B parts.Bmp");
+      h.Run("solve 1 1");
+    }
+
     [Fact]
     public void KinectV1ColorStream()
     {
@@ -59,6 +68,12 @@ namespace Tests
       Assert.Equal(new object[] { 160 }, h.Output("parts.Rx"));
       Assert.Equal(new object[] { 255, 0 }, new[] { h.Output("parts.R")[0], h.Output("parts.R")[159] });
       Assert.Equal(255, h.Output("parts.B")[159]);
+      h.Run("menu k 80px x 60px");
+      Until(h, () => (int)h.Output("parts.Rx")[0] == 80);
+      // Brought back after a delete, it takes frames again (more than the one it may have left).
+      Undelete(h);
+      h.Run("menu k 160px x 120px");
+      Until(h, () => (int)h.Output("parts.Rx")[0] == 160);
       h.Run("menu k 80px x 60px");
       Until(h, () => (int)h.Output("parts.Rx")[0] == 80);
       // The pause button stops the stream re-solving itself.
@@ -76,8 +91,11 @@ namespace Tests
       Until(h, () => (int)h.Output("parts.Rx")[0] > 0);
       // Grey is the inverted depth: 1600 mm gives ~100 = 155.
       Assert.Equal(new object[] { 155, 205 }, new[] { h.Output("parts.G")[0], h.Output("parts.G")[159] });
+      Undelete(h);
       h.Run("set k.C true");
       Until(h, () => h.Output("parts.G").Count > 0 && (int)h.Output("parts.G")[0] != 155);
+      h.Run("set k.C false");
+      Until(h, () => h.Output("parts.G").Count > 0 && (int)h.Output("parts.G")[0] == 155);
       h.Run("render " + Path.GetTempFileName() + ".png");
     }
 
@@ -109,6 +127,7 @@ namespace Tests
       h.Run("solve 1 1");
       Assert.InRange(h.Output("p.Pt").Count, 8000, 11200);
       Assert.NotEqual(Point3d.Origin, (Point3d)h.Output("q.Pt")[0]);
+      Definition.NotABitmap("Kinect V1 Depth To Point");
     }
 
     [Fact]
@@ -130,6 +149,12 @@ namespace Tests
       h.Run("menu k Depth");
       Until(h, () => h.Output("parts.R").Count > 0 && (int)h.Output("parts.Rx")[0] == 256 && (int)h.Output("parts.R")[10] == 185);
       h.Run("render " + Path.GetTempFileName() + ".png");
+      // Deleted, brought back and deleted again beside a mesh, it leaves the sensor open.
+      h.Run("add m Kinect V2 Mesh Reconstruction");
+      Undelete(h);
+      h.Run("delete k");
+      Assert.True(Firefly.Kinect.V2.KinectManager.Sensor.IsOpen);
+      h.Close();
     }
 
     [Fact]
@@ -144,6 +169,15 @@ namespace Tests
       Assert.Equal(1.6, mesh.Vertices[0].Y, 3);
       Assert.Equal(212 / 365.0 * 1.6, mesh.Vertices[0].Z, 3);
       Assert.Equal(Color.Red.ToArgb(), mesh.VertexColors[0].ToArgb());
+      // Deleted, brought back and deleted again beside a video stream, it leaves the sensor open.
+      h.Run("add k Kinect V2 Video Stream");
+      h.Run("solve");
+      h.Run("delete m");
+      h.Document.AddObject(h["m"], false);
+      h.Run("solve 1 1");
+      h.Run("delete m");
+      Assert.True(Firefly.Kinect.V2.KinectManager.Sensor.IsOpen);
+      h.Close();
     }
   }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -17,6 +20,15 @@ namespace Tests
         s.Bind(new IPEndPoint(IPAddress.Loopback, 0));
         return ((IPEndPoint)s.LocalEndPoint).Port;
       }
+    }
+
+    /// <summary>Another program holding a UDP port (Mono's own sockets may share one).</summary>
+    private static Process Hold(int port)
+    {
+      Process holder = Process.Start(new ProcessStartInfo("python3", "-c \"import socket, time; s = socket.socket(socket.AF_INET, socket.SOCK_DGRAM); " +
+        "s.bind(('', " + port + ")); print('bound', flush=True); time.sleep(60)\"") { UseShellExecute = false, RedirectStandardOutput = true });
+      holder.StandardOutput.ReadLine();
+      return holder;
     }
 
     [Fact]
@@ -50,6 +62,20 @@ namespace Tests
       port = FreePort();
       Definition.Run("add l UDP Listener", "set l.Port " + port, "solve").Close();
       using (UdpClient again = new UdpClient(new IPEndPoint(IPAddress.Any, port))) { }
+      // Started while its port is taken, it binds on a later solve once the port is free.
+      port = FreePort();
+      using (Process holder = Hold(port))
+      {
+        h = Definition.Run("add l UDP Listener", "set l.Port " + port, "dialog OK", "solve");
+        holder.Kill();
+        holder.WaitForExit();
+      }
+      h.Run("solve 1 1");
+      using (UdpClient peer = new UdpClient())
+        peer.Send(Encoding.ASCII.GetBytes("pong"), 4, new IPEndPoint(IPAddress.Loopback, port));
+      Thread.Sleep(200);
+      h.Run("solve 1 1");
+      Assert.Equal(new object[] { "pong" }, h.Output("l.Data"));
     }
 
     /// <summary>OSC Sender to OSC Listener on loopback, with one value of each type.</summary>
@@ -76,8 +102,32 @@ namespace Tests
       h.Run("set l.Reset true");
       h.Run("solve");
       Assert.Equal(2, h.Output("l.Data").Count);
-      // Deleted before any traffic, a listener frees its port.
+      // Started while its port is taken, it binds on a later solve once the port is free; four
+      // floats read back with decimal points, whatever the culture.
       int port = FreePort();
+      using (Process holder = Hold(port))
+      {
+        h = Definition.Run("add l OSC Listener", "set l.Port " + port, "dialog OK", "solve");
+        holder.Kill();
+        holder.WaitForExit();
+      }
+      h.Run("solve 1 1");
+      CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+      try
+      {
+        byte[] packet = Encoding.ASCII.GetBytes("/q\0\0,ffff\0\0\0").Concat(new[] { 0.5f, 1, 2, 3 }.SelectMany(f => BitConverter.GetBytes(f).Reverse())).ToArray();
+        using (UdpClient peer = new UdpClient())
+          peer.Send(packet, packet.Length, new IPEndPoint(IPAddress.Loopback, port));
+        Thread.Sleep(200);
+        h.Run("solve 1 1");
+      }
+      finally
+      {
+        CultureInfo.DefaultThreadCurrentCulture = null;
+      }
+      Assert.Equal(new object[] { "/q", "0.5,1,2,3" }, h.Output("l.Data"));
+      // Deleted before any traffic, a listener frees its port.
+      port = FreePort();
       h = Definition.Run("add l OSC Listener", "set l.Port " + port, "solve");
       h.Document.RemoveObject(h["l"], false);
       using (UdpClient again = new UdpClient(new IPEndPoint(IPAddress.Any, port))) { }

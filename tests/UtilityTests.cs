@@ -129,6 +129,10 @@ namespace Tests
       Rhino.RhinoDoc.ActiveDoc.Objects.Find(p2).Selected = true;
       h.Run("solve 1 1");
       Assert.Equal(new object[] { true, true }, h.Output("sel.R"));
+      // An id missing from the document is not selected; the others keep their results.
+      h.Run("set sel.ID $p1;" + Guid.NewGuid() + ";$p2");
+      h.Run("solve");
+      Assert.Equal(new object[] { true, false, true }, h.Output("sel.R"));
     }
 
     [Fact]

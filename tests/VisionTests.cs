@@ -45,6 +45,10 @@ namespace Tests
       h.Run("solve");
       // Missing alpha items leave those pixels fully transparent.
       Assert.Equal(new[] { 255, 255, 255, 255, 0, 0 }, Channel(h, "A"));
+      // Two widths give two bitmaps, each keeping its own.
+      h.Run("set bmp.Rx 3;2");
+      h.Run("solve");
+      Assert.Equal(new object[] { 3, 2 }, h.Output("parts.Rx"));
     }
 
     [Fact]
@@ -102,6 +106,7 @@ namespace Tests
       Host h = Filter("Color Correction", "set f.R 2", "set f.G 2");
       Assert.Equal(new[] { 20, 40, 60, 80, 100, 120 }, Channel(h, "R"));
       Assert.Equal(new[] { 0, 200, 255, 100, 255, 255 }, Channel(h, "G"));
+      Definition.NotABitmap("Color Correction");
     }
 
     [Fact]
@@ -109,6 +114,10 @@ namespace Tests
     {
       Host h = Filter("Contrast", "set f.C 0.8");
       Assert.Equal(new[] { 0, 57, 255, 0, 185, 255 }, Channel(h, "G"));
+      // Two multipliers give two bitmaps, the first keeping its own pixels.
+      h.Run("set f.C 0;0.8");
+      h.Run("solve");
+      Assert.Equal(new[] { 127, 127, 127, 127, 127, 127, 0, 57, 255, 0, 185, 255 }, Channel(h, "G"));
     }
 
     [Fact]
@@ -164,7 +173,8 @@ namespace Tests
     [Fact]
     public void Sharpen()
     {
-      Assert.Equal(new[] { 255, 0, 255, 150, 250, 255 }, Channel(Filter("Sharpen"), "G"));
+      // Negative sums are cut to 0.
+      Assert.Equal(new[] { 0, 0, 255, 0, 250, 255 }, Channel(Filter("Sharpen"), "G"));
     }
 
     [Fact]
@@ -175,6 +185,9 @@ namespace Tests
       h.Run("set f.Y true");
       h.Run("solve");
       Assert.Equal(new[] { 60, 50, 40, 30, 20, 10 }, Channel(h, "R"));
+      h.Run("set f.Y false;true");
+      h.Run("solve");
+      Assert.Equal(new[] { 30, 20, 10, 60, 50, 40, 60, 50, 40, 30, 20, 10 }, Channel(h, "R"));
     }
 
     [Fact]
@@ -285,6 +298,7 @@ namespace Tests
       Vector3d v = FirstVector("Contour Vector");
       Assert.Equal(0, v.X, 9);
       Assert.Equal(-12 * 100 / 255.0, v.Y, 9);
+      Definition.NotABitmap("Contour Vector");
     }
 
     [Fact]
@@ -293,6 +307,7 @@ namespace Tests
       Vector3d v = FirstVector("Swirl Vector");
       Assert.Equal(12 * 100 / 255.0, v.X, 9);
       Assert.Equal(-12 * 100 / 255.0, v.Y, 9);
+      Definition.NotABitmap("Swirl Vector");
     }
 
     [Fact]
@@ -342,8 +357,11 @@ namespace Tests
       Assert.Equal(3, points.Length);
       Assert.All(points, p => Assert.InRange(p.X, 10, 20));
       h.Run("solve");
-      // New points only when the intervals change.
+      // New points only when the intervals change, or the count of vectors.
       Assert.Equal(points, h.Output("v.P").Cast<Point3d>().ToArray());
+      h.Run("set v.V 1,0,0;0,1,0");
+      h.Run("solve");
+      Assert.Equal(2, h.Output("v.P").Count);
     }
 
     [Fact]

@@ -71,9 +71,9 @@ namespace Firefly_Kinect
 
 				try
 				{
-					// A non-bitmap input gives null here rather than throwing, so the lists keep
+					// A non-bitmap input throws here and is reported below, so the lists keep
 					// their last contents in that case.
-					Firefly_Bitmap FireflyBitmap = depthbitmap.Value as Firefly_Bitmap;
+					Firefly_Bitmap FireflyBitmap = (Firefly_Bitmap)depthbitmap.Value;
 
                     if (FireflyBitmap != null)
                     {

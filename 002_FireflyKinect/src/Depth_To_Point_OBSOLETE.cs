@@ -46,7 +46,7 @@ namespace Firefly_Kinect
 			{
 				try
 				{
-					Firefly_Bitmap FireflyBitmap = depthbitmap.Value as Firefly_Bitmap;
+					Firefly_Bitmap FireflyBitmap = (Firefly_Bitmap)depthbitmap.Value;
 
 					// The grid starts at 160 by 120 and is rebuilt only when the bitmap resolution
 					// differs, so equal-size frames reuse the same array.

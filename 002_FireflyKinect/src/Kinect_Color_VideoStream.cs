@@ -275,6 +275,7 @@ namespace Firefly_Kinect
                 {
                     MessageBox.Show("Kinect Uninitialize Error: " + e.Message);
                 }
+                kinectSensor = null;
             }
 
             // The count is clamped so that repeated unregister calls cannot drive it below zero.
@@ -434,6 +435,7 @@ namespace Firefly_Kinect
                 kimbuffer = new byte[shot.BytesPerPixel * shot.Width * shot.Height];
             }
             shot.CopyPixelDataTo(kimbuffer);
+            shot.Dispose();
 
             gotframe = true;
             proccessing = false;

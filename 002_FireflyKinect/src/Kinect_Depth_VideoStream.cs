@@ -323,6 +323,7 @@ namespace Firefly_Kinect
                 {
                     MessageBox.Show("Kinect Uninitialize Error: " + e.Message);
                 }
+                kinectSensor = null;
             }
 
             refcount--;
@@ -551,6 +552,7 @@ namespace Firefly_Kinect
             }
 
             frame.CopyPixelDataTo(kimbuffer);
+            frame.Dispose();
             gotdepthframe = true;
 
             proccessing = false;

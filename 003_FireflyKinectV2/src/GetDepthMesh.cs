@@ -44,6 +44,7 @@ namespace Firefly.Kinect.V2
             // KinectManager's counts balanced.
             if (kinectSensor != null)
                 KinectManager.RemoveRef();
+            kinectSensor = null;
 
             // The count is clamped at zero, so an unregister with no matching register can't drive
             // it negative.

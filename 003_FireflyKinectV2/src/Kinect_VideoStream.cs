@@ -250,6 +250,7 @@ namespace Firefly.Kinect.V2
       // Only release a reference that SolveInstance actually took.
       if (kinectSensor != null)
         KinectManager.RemoveRef();
+      kinectSensor = null;
     }
 
     public void OnDocRemoved(GH_DocumentServer ds, GH_Document doc)

@@ -298,6 +298,7 @@ namespace Firefly.Kinect.V2
 
 
         mainComponent.Render( graphics , Selected , Owner.Locked , false );
+        mainComponent.Dispose();
 
 
         // Visualize Video

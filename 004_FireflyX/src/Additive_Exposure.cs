@@ -62,7 +62,7 @@ namespace Firefly_X
 
                 try
                 {
-                    Firefly_Bitmap inputBitmap = ghc_bitmap.Value as Firefly_Bitmap;
+                    Firefly_Bitmap inputBitmap = (Firefly_Bitmap)ghc_bitmap.Value;
 
                     // Initialize.
                     if (theBitmap == null) { theBitmap = inputBitmap.Clone(); }

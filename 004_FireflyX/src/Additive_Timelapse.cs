@@ -438,7 +438,7 @@ namespace Firefly_X
             {
                 try
                 {
-                    Firefly_Bitmap inputBitmap = ghc_bitmap.Value as Firefly_Bitmap;
+                    Firefly_Bitmap inputBitmap = (Firefly_Bitmap)ghc_bitmap.Value;
 
                     // Copy the bitmap into "theBitmap".
                     if (theBitmap == null) { theBitmap = inputBitmap.Clone(); }

@@ -530,7 +530,10 @@ namespace Firefly_X
                     {
                         //IF FOLDER DOES NOT EQUAL FILENAME
                         if (pieces[pieces.Length - 1] != filename)
+                        {
                             folder = folder + "\\" + filename;
+                            Directory.CreateDirectory(folder);
+                        }
                     }
 
                     List<string> filelines = new List<string>();
@@ -688,8 +691,16 @@ namespace Firefly_X
                 return;
 
             running = true;
-            Process p = Process.Start(psi);
-            p.WaitForExit(60000);
+            try
+            {
+                Process p = Process.Start(psi);
+                p.WaitForExit(60000);
+            }
+            catch (Exception e)
+            {
+                // make could not be started, e.g. it is not on the path.
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, e.Message);
+            }
             running = false;
         }
 

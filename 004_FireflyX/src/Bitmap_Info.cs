@@ -49,7 +49,7 @@ namespace Firefly_X
             {
                 try
                 {
-                    Firefly_Bitmap fbmp = goo.Value as Firefly_Bitmap;
+                    Firefly_Bitmap fbmp = (Firefly_Bitmap)goo.Value;
                     fbmp.needupdate = true;
                     // Rx goes to output 0 and Ry to output 1, matching the order registered in
                     // RegisterOutputParams.

@@ -177,7 +177,7 @@ namespace Firefly_X
             // are not applied.
             if (Layers.Count == 1)
             {
-                if (theBitmap == null)
+                if (theBitmap == null || DA.Iteration > 0)
                 {
                     theBitmap = Layers[0].Bitmap.Clone();
                 }

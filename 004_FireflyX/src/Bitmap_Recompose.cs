@@ -68,8 +68,9 @@ using Firefly_Bridge;
 				try
 				{	
 
-					// The same instance is reused and resized on every solve.
-					if (theBitmap == null)
+					// The same instance is reused and resized on every solve; each further item of a
+					// solve gets its own, so earlier items keep their pixels.
+					if (theBitmap == null || DA.Iteration > 0)
 					{
 						theBitmap = new Firefly_Bitmap();
 					}

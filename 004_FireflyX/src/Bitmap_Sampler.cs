@@ -245,7 +245,7 @@ public class Bitmap_Sampler : GH_Component
         {
             try
             {
-                f_bmp = g_bmp.Value as Firefly_Bitmap;
+                f_bmp = (Firefly_Bitmap)g_bmp.Value;
                 double u = g_point.Value.X;
                 double v = g_point.Value.Y;
 

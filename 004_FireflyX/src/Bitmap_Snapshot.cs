@@ -69,7 +69,7 @@ namespace Firefly_X
             {
                 try
                 {
-                        Firefly_Bitmap theInputBitmap = wrap_theMutableBitmap.Value as Firefly_Bitmap;
+                        Firefly_Bitmap theInputBitmap = (Firefly_Bitmap)wrap_theMutableBitmap.Value;
                         if (theBitmap == null)
                             theBitmap = theInputBitmap.Clone();
                         else
@@ -85,8 +85,10 @@ namespace Firefly_X
                 catch (InvalidCastException ice)
                 {
                     this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, ice.Message.ToString());
+                    return;
                 }
                 // This copy of the current frame, not StillImage, is what gets written to disk.
+                if (bmpin != null) bmpin.Dispose();
                 bmpin = new Bitmap(theBitmap.Wbitmap);
 
                 if (bmpin != null)
@@ -232,8 +234,8 @@ namespace Firefly_X
 
         /// <summary>
         /// Maps the file extension to a format, ignoring case. A missing extension throws
-        /// ArgumentException and an unlisted one throws NotImplementedException. SaveBitmap catches
-        /// only InvalidCastException, so both of these pass on to its caller.
+        /// ArgumentException and an unlisted one throws NotImplementedException. SaveBitmap reports
+        /// both, as it does a failed save, with a warning.
         /// </summary>
         private static ImageFormat GetImageFormat(string fileName)
         {
@@ -275,7 +277,7 @@ namespace Firefly_X
                 bmp.Save(filename, bmpFormat);
 
             }
-            catch (InvalidCastException ice)
+            catch (Exception ice)
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, ice.Message.ToString());
             }

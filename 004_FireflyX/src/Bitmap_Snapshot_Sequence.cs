@@ -87,7 +87,7 @@ namespace Firefly_X
                 
 
             }
-            catch (InvalidCastException ice)
+            catch (Exception ice)
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, ice.Message.ToString());
             }
@@ -151,7 +151,7 @@ namespace Firefly_X
                                         }
                                         try
                                         {
-                                            Firefly_Bitmap theInputBitmap = wrap_theMutableBitmap.Value as Firefly_Bitmap;
+                                            Firefly_Bitmap theInputBitmap = (Firefly_Bitmap)wrap_theMutableBitmap.Value;
                                             if (theBitmap == null)
                                                 theBitmap = theInputBitmap.Clone();
                                             else
@@ -159,6 +159,7 @@ namespace Firefly_X
 
                                             // The copy is taken every solve, so a save writes the
                                             // frame from the same solve.
+                                            if (bmpin != null) bmpin.Dispose();
                                             bmpin = new Bitmap(theBitmap.Wbitmap);
                                             theBitmap.needupdate = true;
 

@@ -67,7 +67,7 @@ namespace Firefly_X
                 System.Drawing.Imaging.ImageFormat ForWrite = GetImageFormat(m_type);
                 bmp.Save(filename, ForWrite);
             }
-            catch (InvalidCastException ex)
+            catch (Exception ex)
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message.ToString());
             }
@@ -143,7 +143,7 @@ namespace Firefly_X
 
                 try
                 {
-                    Firefly_Bitmap theImagINBitMap = GHBitmap.Value as Firefly_Bitmap;
+                    Firefly_Bitmap theImagINBitMap = (Firefly_Bitmap)GHBitmap.Value;
 
                     if (this.theBitmap == null)
                         this.theBitmap = theImagINBitMap.Clone();
@@ -152,6 +152,7 @@ namespace Firefly_X
 
                     // This copy of the current frame is what gets written to disk. StillImage is
                     // only the output shown.
+                    if (bmpin != null) bmpin.Dispose();
                     bmpin = new Bitmap(theBitmap.Wbitmap);
                     theBitmap.needupdate = true;
 
@@ -174,11 +175,11 @@ namespace Firefly_X
                     {
                         if (numSnaps < 10)
                             auto_enum.Add(String.Format("_{0:0}", i));
-                        else if (numSnaps >= 10 && numSnaps < 99)
+                        else if (numSnaps >= 10 && numSnaps < 100)
                             auto_enum.Add(String.Format("_{0:00}", i));
-                        else if (numSnaps >= 100 && numSnaps < 999)
+                        else if (numSnaps >= 100 && numSnaps < 1000)
                             auto_enum.Add(String.Format("_{0:000}", i));
-                        else if (numSnaps >= 1000 && numSnaps < 9999)
+                        else if (numSnaps >= 1000 && numSnaps < 10000)
                             auto_enum.Add(String.Format("_{0:0000}", i));
                         else
                             auto_enum.Add(String.Format("_{0:00000}", i));

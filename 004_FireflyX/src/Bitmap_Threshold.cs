@@ -46,9 +46,9 @@ namespace Firefly_X
 
                 try
                 {
-                    Firefly_Bitmap theImagINBitMap = GHBitmap.Value as Firefly_Bitmap;
+                    Firefly_Bitmap theImagINBitMap = (Firefly_Bitmap)GHBitmap.Value;
 
-                    if (this.theBitmap == null)
+                    if (this.theBitmap == null || DA.Iteration > 0)
                         this.theBitmap = theImagINBitMap.Clone();
                     else
                         theImagINBitMap.CopyPixelsTo(ref this.theBitmap);

@@ -108,7 +108,7 @@ namespace Firefly_X
 
                 try
                 {
-                    Firefly_Bitmap theImagINBitMap = GHBitmap.Value as Firefly_Bitmap;
+                    Firefly_Bitmap theImagINBitMap = (Firefly_Bitmap)GHBitmap.Value;
 
                     if (this.theBitmap == null)
                         this.theBitmap = theImagINBitMap.Clone();

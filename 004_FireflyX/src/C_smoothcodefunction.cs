@@ -43,7 +43,7 @@ namespace Firefly_X{
                     if(temp_ip.VolatileDataCount > 0){
                         temp_i = (temp_ip.VolatileData.AllData(false).Last() as GH_Integer).Value;
                     }else if(temp_ip.PersistentDataCount > 0){
-                        temp_i = Convert.ToInt32(temp_ip.PersistentData.AllData(false).Last());
+                        temp_i = (temp_ip.PersistentData.AllData(false).Last() as GH_Integer).Value;
                     }
                 }
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 using System.Windows.Forms;
@@ -504,21 +505,21 @@ namespace Firefly_X
 						_c += ")";
 						return;
 					}
-					_c = _c + n.VolatileData.get_Branch(0)[0].ToString();
+					_c = _c + ((GH_Number)n.VolatileData.get_Branch(0)[0]).Value.ToString(CultureInfo.InvariantCulture);
 					return;
 				}
 
 				if (_par is GH_NumberSlider) // the parameter is a number
 				{
 					GH_NumberSlider n = _par as GH_NumberSlider;
-					_c = _c + n.Slider.Value.ToString();
+					_c = _c + n.Slider.Value.ToString(CultureInfo.InvariantCulture);
 					return;
 				}
 
 				if (_par is GH_DialKnob)
 				{ // the parameter is a number
 					GH_DialKnob n = _par as GH_DialKnob;
-					_c = _c + n.Value.ToString();
+					_c = _c + n.Value.ToString(CultureInfo.InvariantCulture);
 					return;
 				}
 
@@ -561,7 +562,7 @@ namespace Firefly_X
 					else
 					{
 						GH_Interval iS = i.VolatileData.get_Branch(0)[0] as GH_Interval;
-						_c += "Interval(" + iS.Value.T0.ToString() + "," + iS.Value.T1.ToString() + ")"; // "interval(from, to)"
+						_c += "Interval(" + iS.Value.T0.ToString(CultureInfo.InvariantCulture) + "," + iS.Value.T1.ToString(CultureInfo.InvariantCulture) + ")"; // "interval(from, to)"
 						return;
 					}
 				}

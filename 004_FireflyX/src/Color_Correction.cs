@@ -69,8 +69,8 @@ namespace Firefly_X
             {
                 try
                 {
-                    Firefly_Bitmap theOriginalBitmap = obj_bitmap.Value as Firefly_Bitmap;
-                    if (theBitmap == null)
+                    Firefly_Bitmap theOriginalBitmap = (Firefly_Bitmap)obj_bitmap.Value;
+                    if (theBitmap == null || DA.Iteration > 0)
                         theBitmap = theOriginalBitmap.Clone();
                     else
                         theOriginalBitmap.CopyPixelsTo(ref theBitmap);

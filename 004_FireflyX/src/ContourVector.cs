@@ -81,7 +81,7 @@ namespace Firefly_X
 
                 try
                 {
-                    Firefly_Bitmap theOriginalBitmap = obj_bitmap.Value as Firefly_Bitmap;
+                    Firefly_Bitmap theOriginalBitmap = (Firefly_Bitmap)obj_bitmap.Value;
                     if (theBitmap == null)
                         theBitmap = theOriginalBitmap.Clone();
                     else

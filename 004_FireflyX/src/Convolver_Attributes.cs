@@ -385,11 +385,11 @@ namespace Firefly_X
               {
                   if ((border.Topology == GH_BorderTopology.North) | (border.Topology == GH_BorderTopology.South))
                   {
-                      this.m_cursor = System.Windows.Forms.Cursors.SizeWE;
+                      this.m_cursor = System.Windows.Forms.Cursors.SizeNS;
                   }
                   else if ((border.Topology == GH_BorderTopology.West) | (border.Topology == GH_BorderTopology.East))
                   {
-                      this.m_cursor = System.Windows.Forms.Cursors.SizeNS;
+                      this.m_cursor = System.Windows.Forms.Cursors.SizeWE;
                   }
                   else if ((border.Topology == GH_BorderTopology.NorthWest) | (border.Topology == GH_BorderTopology.SouthEast))
                   {

@@ -159,10 +159,10 @@ namespace Firefly_X
                 try
                 {
                     // Get Bitmap from bmp
-                    Firefly_Bitmap tmpBitmap = bmp.Value as Firefly_Bitmap;
+                    Firefly_Bitmap tmpBitmap = (Firefly_Bitmap)bmp.Value;
 
                     // Clone the bitmap ...
-                    if (theBitmap == null)
+                    if (theBitmap == null || DA.Iteration > 0)
                     {
                         // Later solutions reuse the same output object, so its pixels are
                         // overwritten in place each time.

@@ -75,10 +75,10 @@ namespace Firefly_X
                 try
                 {
                     // Get Bitmap from bmp
-                    Firefly_Bitmap tmpBitmap = bmp.Value as Firefly_Bitmap;
+                    Firefly_Bitmap tmpBitmap = (Firefly_Bitmap)bmp.Value;
 
                     // Clone the bitmap ...
-                    if (theBitmap == null)
+                    if (theBitmap == null || DA.Iteration > 0)
                     {
                         theBitmap = tmpBitmap.Clone();
                     }

@@ -67,10 +67,10 @@ namespace Firefly_X
 
             try
             {
-                Firefly_Bridge.Firefly_Bitmap SrcBmp = FireBmp.Value as Firefly_Bridge.Firefly_Bitmap;
+                Firefly_Bridge.Firefly_Bitmap SrcBmp = (Firefly_Bridge.Firefly_Bitmap)FireBmp.Value;
 
                 //instantiate theBitmap if it's null
-                if (theBitmap == null)
+                if (theBitmap == null || DA.Iteration > 0)
                 {
                     theBitmap = SrcBmp.Clone ();
                 }

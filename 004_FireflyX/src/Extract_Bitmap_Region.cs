@@ -69,7 +69,7 @@ namespace Firefly_X
                         if (ey < 0) ey = 0;
                         else if (ey >= tmpBitmap.Ry) ey = tmpBitmap.Ry - 1;
 
-                        if (theBitmap == null)
+                        if (theBitmap == null || DA.Iteration > 0)
                         {
                             theBitmap = new Firefly_Bitmap();
                         }

@@ -54,10 +54,9 @@ namespace Firefly_X
                     // Only the active Rhino document is searched.
                     RhinoObject rhO = Rhino.RhinoDoc.ActiveDoc.Objects.Find(theFileNames[i]);
 
-                    // One id that is not found ends the solve with no output, even for ids already
-                    // tested.
+                    // An id that is not found counts as not selected, so every id keeps its result.
                     if (rhO == null)
-                        return;
+                        theData.Add(false);
                     else
                     {
                         bool selected = false;

@@ -21,7 +21,8 @@ namespace Firefly_X
     public class Image_Resize : GH_Component
     {
         /// <summary>
-        /// Working bitmap reused across solves; the same instance is output every time.
+        /// Working bitmap reused across solves; the same instance is output for each solve's first
+        /// item.
         /// </summary>
         private Firefly_Bitmap theBitmap = new Firefly_Bitmap();
         public Image_Resize()
@@ -56,8 +57,8 @@ namespace Firefly_X
                 try
                 {
                     // Get the input Bitmap
-                    Firefly_Bitmap theInputBitmap = bitmap.Value as Firefly_Bitmap;
-                    if (theBitmap == null)
+                    Firefly_Bitmap theInputBitmap = (Firefly_Bitmap)bitmap.Value;
+                    if (theBitmap == null || DA.Iteration > 0)
                         theBitmap = (Firefly_Bitmap)theInputBitmap.Clone();
                     else
                         theInputBitmap.CopyPixelsTo(ref theBitmap);

@@ -50,8 +50,8 @@ namespace Firefly_X
                 {
 
                     // Get the input Bitmap
-                    Firefly_Bitmap theInputBitmap = bitmap.Value as Firefly_Bitmap;
-                    if (theBitmap == null)
+                    Firefly_Bitmap theInputBitmap = (Firefly_Bitmap)bitmap.Value;
+                    if (theBitmap == null || DA.Iteration > 0)
                         theBitmap = (Firefly_Bitmap)theInputBitmap.Clone();
                     else
                         theInputBitmap.CopyPixelsTo(ref theBitmap);

@@ -325,11 +325,12 @@ namespace Firefly_X
                 if (myport.IsOpen)
                 {
                     // SharedStoredValue holds the board's last report as an integer bit mask,
-                    // where bit i set means motor i+1 finished. Text that is not an integer makes
-                    // Int32.Parse throw.
+                    // where bit i set means motor i+1 finished. Text that is not an integer
+                    // counts as 0, so no motor advances.
                     if (myport.SharedStoredValue != "")
                     {
-                        int packet = Int32.Parse(myport.SharedStoredValue );
+                        int packet;
+                        Int32.TryParse(myport.SharedStoredValue, out packet);
 
                         for (int i = 0; i < 4; i++)
                         {

@@ -69,10 +69,10 @@ namespace Firefly_X
 
             try
             {
-                Firefly_Bridge.Firefly_Bitmap bmpSource = gHB_Image.Value as Firefly_Bridge.Firefly_Bitmap;
-                // After the first solve this copies the source pixels into the existing buffer
-                // rather than allocating a new bitmap.
-                if (theBitmap == null)
+                Firefly_Bridge.Firefly_Bitmap bmpSource = (Firefly_Bridge.Firefly_Bitmap)gHB_Image.Value;
+                // After the first solve the first item copies the source pixels into the existing
+                // buffer rather than allocating a new bitmap.
+                if (theBitmap == null || DA.Iteration > 0)
                     theBitmap = bmpSource.Clone() as Firefly_Bridge.Firefly_Bitmap;
                 else
                     bmpSource.CopyPixelsTo(ref theBitmap);

@@ -13,7 +13,7 @@ namespace Firefly_X
   public class Gamma : GH_Component
   {
     /// <summary>
-    /// Kept between solves, and the same instance is set as the output each time.
+    /// Kept between solves, and the same instance is set as the output of each solve's first item.
     /// </summary>
     private Firefly_Bridge.Firefly_Bitmap theBitmap = new Firefly_Bridge.Firefly_Bitmap();
 
@@ -64,9 +64,9 @@ namespace Firefly_X
 
           try
           {
-            Firefly_Bitmap FBmap = myOW.Value as Firefly_Bitmap;
+            Firefly_Bitmap FBmap = (Firefly_Bitmap)myOW.Value;
 
-            if (theBitmap == null)
+            if (theBitmap == null || DA.Iteration > 0)
               theBitmap = FBmap.Clone();
             else
               FBmap.CopyPixelsTo(ref theBitmap);

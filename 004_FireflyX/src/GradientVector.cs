@@ -73,7 +73,7 @@ namespace Firefly_X
                 try
                 {
 
-                Firefly_Bitmap theInputBitmap = bitmap.Value as Firefly_Bitmap;
+                Firefly_Bitmap theInputBitmap = (Firefly_Bitmap)bitmap.Value;
                 if (theBitmap == null)
                     theBitmap = (Firefly_Bitmap)theInputBitmap.Clone();
                 else

@@ -58,7 +58,7 @@ namespace Firefly_X {
             if (!DA.GetData(3, ref z)) return; if (!DA.GetData(4, ref showcol)) return;
 
             try {
-                Firefly_Bitmap theInput = wrapper.Value as Firefly_Bitmap;
+                Firefly_Bitmap theInput = (Firefly_Bitmap)wrapper.Value;
 
                 if (theBitmap == null) {
                     theBitmap = theInput.Clone();

@@ -297,7 +297,8 @@ namespace Firefly_X
 
             // Draw order: the fill first, then the arrow, then the gloss over the arrow, with the
             // outer outline last so it stays on top.
-            G.FillPolygon(new SolidBrush(Color.FromArgb(175, Color.Black)), arrow);
+            SolidBrush arrow_fill = new SolidBrush(Color.FromArgb(175, Color.Black));
+            G.FillPolygon(arrow_fill, arrow);
             G.DrawPolygon(outline_arr, arrow);
             G.FillPath(ms, path_up_dn);
             G.DrawPath(shadow_shadow, listPath);
@@ -308,6 +309,7 @@ namespace Firefly_X
             outline_dn.Dispose();
             outline_b.Dispose();
             fill_x.Dispose();
+            arrow_fill.Dispose();
             shadow_shadow.Dispose();
 
             listPath.Dispose();

@@ -342,6 +342,7 @@ namespace Firefly_X
 
         //Manual render the rest
         TemCapsule.Render(graphics, Selected, Owner.Locked, false);
+        TemCapsule.Dispose();
         #endregion message button
 
         #region grid

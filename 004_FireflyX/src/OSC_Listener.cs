@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
@@ -548,7 +549,7 @@ namespace Firefly_X
                 {
                     UDPControlFloat4 c2 = (c as UDPControlFloat4);
 
-                    c2.val = v.ToString() + "," + v2.ToString() + "," + v3.ToString() + "," + v4.ToString();
+                    c2.val = v.ToString(CultureInfo.InvariantCulture) + "," + v2.ToString(CultureInfo.InvariantCulture) + "," + v3.ToString(CultureInfo.InvariantCulture) + "," + v4.ToString(CultureInfo.InvariantCulture);
                     thelastslider = c;
                 }
             }
@@ -556,7 +557,7 @@ namespace Firefly_X
             else
             {
                 UDPControlFloat4 newslider = new UDPControlFloat4();
-                newslider.val = v.ToString() + "," + v2.ToString() + "," + v3.ToString() + "," + v4.ToString();
+                newslider.val = v.ToString(CultureInfo.InvariantCulture) + "," + v2.ToString(CultureInfo.InvariantCulture) + "," + v3.ToString(CultureInfo.InvariantCulture) + "," + v4.ToString(CultureInfo.InvariantCulture);
                 newslider.name = s;
                 sliders[s] = newslider;
                 thelastslider = newslider;
@@ -576,7 +577,7 @@ namespace Firefly_X
                 {
                     UDPControlFloat3x3Matrix c2 = (c as UDPControlFloat3x3Matrix);
 
-                    c2.val = v.ToString() + "," + v2.ToString() + "," + v3.ToString() + "," + v4.ToString() + "," + v5.ToString() + "," + v6.ToString() + "," + v7.ToString() + "," + v8.ToString() + "," + v9.ToString();
+                    c2.val = v.ToString(CultureInfo.InvariantCulture) + "," + v2.ToString(CultureInfo.InvariantCulture) + "," + v3.ToString(CultureInfo.InvariantCulture) + "," + v4.ToString(CultureInfo.InvariantCulture) + "," + v5.ToString(CultureInfo.InvariantCulture) + "," + v6.ToString(CultureInfo.InvariantCulture) + "," + v7.ToString(CultureInfo.InvariantCulture) + "," + v8.ToString(CultureInfo.InvariantCulture) + "," + v9.ToString(CultureInfo.InvariantCulture);
                     thelastslider = c;
                 }
             }
@@ -584,7 +585,7 @@ namespace Firefly_X
             else
             {
                 UDPControlFloat3x3Matrix newslider = new UDPControlFloat3x3Matrix();
-                newslider.val = v.ToString() + "," + v2.ToString() + "," + v3.ToString() + "," + v4.ToString() + "," + v5.ToString() + "," + v6.ToString() + "," + v7.ToString() + "," + v8.ToString() + "," + v9.ToString();
+                newslider.val = v.ToString(CultureInfo.InvariantCulture) + "," + v2.ToString(CultureInfo.InvariantCulture) + "," + v3.ToString(CultureInfo.InvariantCulture) + "," + v4.ToString(CultureInfo.InvariantCulture) + "," + v5.ToString(CultureInfo.InvariantCulture) + "," + v6.ToString(CultureInfo.InvariantCulture) + "," + v7.ToString(CultureInfo.InvariantCulture) + "," + v8.ToString(CultureInfo.InvariantCulture) + "," + v9.ToString(CultureInfo.InvariantCulture);
                 newslider.name = s;
                 sliders[s] = newslider;
                 thelastslider = newslider;
@@ -671,8 +672,9 @@ namespace Firefly_X
 
                 catch (Exception ex)
                 {
-                    // A failed receive does not post another one, so this socket stops delivering
-                    // data.
+                    // A failed receive posts no other one, so the socket is dropped and the next
+                    // solve binds a new one.
+                    DestroySocket();
                     MessageBox.Show("DoReceive Exception: " + ex.Message);
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Exception: " + ex.Message);
                 }
@@ -703,7 +705,8 @@ namespace Firefly_X
 
                     udpSock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                     // IPAddress.Any accepts datagrams on every local IPv4 interface. Bind throws
-                    // if the port is already taken, which lands in the catch below.
+                    // if the port is already taken, which lands in the catch below; it drops the
+                    // socket, so a later solve binds again.
                     udpSock.Bind(new IPEndPoint(IPAddress.Any, listenportOSC));
 
                     // Replaced before the receive is posted, so the receive fills the same array
@@ -718,7 +721,7 @@ namespace Firefly_X
                 }
                 catch (Exception ex)
                 {
-
+                    DestroySocket();
                     MessageBox.Show("StartListener Exception: " + ex.Message);
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Exception: " + ex.Message);
 

@@ -43,9 +43,10 @@ namespace Firefly_X
             if (DA.GetDataList(0, data) && (DA.GetData(1, ref ip)) && (DA.GetData(2, ref port)))
             {
                 // Send the data out over a UDP client
+                Socket sender = null;
                 try
                 {
-                    Socket sender = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                    sender = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                     // An unparsable address throws and is reported by the catch below.
                     IPAddress broadcast = IPAddress.Parse(ip.Value);
                     IPEndPoint endPoint = new IPEndPoint(broadcast, port.Value);
@@ -74,6 +75,7 @@ namespace Firefly_X
                 }
                 catch (Exception ex)
                 {
+                    if (sender != null) sender.Close();
                     // The dialog blocks until dismissed, and it appears again on every failing
                     // solve.
                     MessageBox.Show("Exception: " + ex.Message);
@@ -140,7 +142,7 @@ namespace Firefly_X
         byte[] GetInput(IGH_Param _par, int numcnt, ref string _c)
         {
             // Only the first item of the first branch of each source is sent. A source with no
-            // data produces no message.
+            // data, or a null first item, produces no message.
             if (_par == null || _par.VolatileDataCount == 0)
             {
                 return null;
@@ -151,6 +153,10 @@ namespace Firefly_X
             // Data can be any of the following: Integer, Float (double), Boolean, Positions, & Strings
 
             object inpdata = _par.VolatileData.get_Branch(0)[0];
+            if (inpdata == null)
+            {
+                return null;
+            }
 
 
             string paramname = "test";

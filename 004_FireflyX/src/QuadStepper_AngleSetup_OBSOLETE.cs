@@ -444,8 +444,8 @@ namespace Firefly_X
         }
 
         /// <summary>
-        /// Only the motor count and check flags are restored here. The inputs themselves are left
-        /// to base.Read.
+        /// The motor count and check flags are restored here, and the inputs rebuilt for that count
+        /// as the menu does; their data is left to base.Read.
         /// </summary>
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
@@ -456,6 +456,12 @@ namespace Firefly_X
             m_two = reader.GetBoolean("mtwo");
             m_three = reader.GetBoolean("mthree");
             m_four = reader.GetBoolean("mfour");
+
+            for (int i = 0; i <= (States.Length - 1); i++)
+            {
+                States[i] = i < 4 + m_num;
+            }
+            SynchParametersAndStates();
 
             return base.Read(reader);
         }

@@ -91,8 +91,8 @@ namespace Firefly_X
 
             try
             {
-                Firefly_Bitmap bmp = wrapBitmap.Value as Firefly_Bitmap;
-                if (theBitmap == null)
+                Firefly_Bitmap bmp = (Firefly_Bitmap)wrapBitmap.Value;
+                if (theBitmap == null || DA.Iteration > 0)
                 {
                     theBitmap = bmp.Clone();
                 }

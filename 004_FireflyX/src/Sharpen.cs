@@ -54,8 +54,8 @@ namespace Firefly_X
                                         {0.00, -1.00, 0.00}
                                     };
 
-                Firefly_Bitmap bmp = wrapBitmap.Value as Firefly_Bitmap;
-                if (theBitmap == null)
+                Firefly_Bitmap bmp = (Firefly_Bitmap)wrapBitmap.Value;
+                if (theBitmap == null || DA.Iteration > 0)
                 {
                     theBitmap = bmp.Clone();
                 }
@@ -92,11 +92,11 @@ namespace Firefly_X
                             }
                         }
 
-                        // Negative sums are mirrored rather than cut to zero. A 0 pixel with four
-                        // neighbours of 100 sums to −400 and ends up as 255.
-                        tempR = Math.Abs(tempR);
-                        tempG = Math.Abs(tempG);
-                        tempB = Math.Abs(tempB);
+                        // Negative sums are cut to zero. A 0 pixel with four neighbours of 100
+                        // sums to −400 and stays 0.
+                        tempR = Math.Max(tempR, 0);
+                        tempG = Math.Max(tempG, 0);
+                        tempB = Math.Max(tempB, 0);
 
                         // With factor 1 and bias 0 the sum passes through unchanged before being
                         // limited to 0..255.

@@ -22,7 +22,8 @@ namespace Firefly_X
     {
 
         /// <summary>
-        /// Reused across solves, so every output is this same instance with its pixels overwritten.
+        /// Reused across solves, so each solve's first output is this same instance with its pixels
+        /// overwritten; each further item of a solve gets its own.
         /// </summary>
         Firefly_Bitmap theBitmap = new Firefly_Bitmap();
 
@@ -59,9 +60,9 @@ namespace Firefly_X
 
             try
             {
-                Firefly_Bitmap objBitmap = ghw.Value as Firefly_Bitmap;
+                Firefly_Bitmap objBitmap = (Firefly_Bitmap)ghw.Value;
 
-                if (theBitmap == null) { theBitmap = objBitmap.Clone(); }
+                if (theBitmap == null || DA.Iteration > 0) { theBitmap = objBitmap.Clone(); }
                 else { objBitmap.CopyPixelsTo(ref theBitmap); }
 
                 for (int y = 0; y < theBitmap.Ry; y++)

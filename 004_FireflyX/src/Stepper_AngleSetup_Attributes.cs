@@ -136,8 +136,8 @@ namespace Firefly_X
         #region rendering
 
         /// <summary>
-        /// base.Render draws the body. The bar and its label are added during the Wires channel
-        /// pass.
+        /// base.Render draws the body. The bar and its label are added over it during the Objects
+        /// channel pass.
         /// </summary>
         protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
         {
@@ -153,7 +153,7 @@ namespace Firefly_X
             }
 
 
-            if (channel == GH_CanvasChannel.Wires)
+            if (channel == GH_CanvasChannel.Objects)
             {
                 GH_Capsule button = null;
 

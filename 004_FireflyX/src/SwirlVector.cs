@@ -60,7 +60,7 @@ namespace Firefly_X
                 double span_Y = Math.Abs(interY.Length);
 
                 try {
-                    var theBob1 = theBobject.Value as Firefly_Bitmap;
+                    var theBob1 = (Firefly_Bitmap)theBobject.Value;
 
                     if(theBitmap==null){
                       theBitmap=theBob1.Clone();

@@ -160,6 +160,9 @@ namespace Firefly_X
                     }
                 }
                 catch (Exception ex) {
+                    // No next receive is queued after a failure, so the socket is dropped and the
+                    // next solve binds a new one.
+                    DestroySocket();
                     MessageBox.Show( "DoReceive Exception: " + ex.Message );
                     AddRuntimeMessage( GH_RuntimeMessageLevel.Warning, "Exception: " + ex.Message );
                 }
@@ -180,12 +183,13 @@ namespace Firefly_X
                     AlreadyListening = true;
                     udpSock = new Socket( AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp );
                     // Binds to all IPv4 interfaces. A port that is already in use ends up in the
-                    // catch block.
+                    // catch block, which drops the socket so that a later solve binds again.
                     udpSock.Bind( new IPEndPoint( IPAddress.Any, listenportUDP ) );
                     EndPoint epSender = new IPEndPoint( IPAddress.Any, 0 );
                     udpSock.BeginReceiveFrom( buffer, 0, buffer.Length, SocketFlags.None, ref epSender, new AsyncCallback( DoReceiveFrom ), udpSock );
                 }
                 catch (Exception ex) {
+                    DestroySocket();
                     MessageBox.Show( "StartListener Exception: " + ex.Message );
                     AddRuntimeMessage( GH_RuntimeMessageLevel.Warning, "Exception: " + ex.Message );
                 }

@@ -69,8 +69,8 @@ namespace Firefly_X
             if (!DA.GetData<Interval>(1, ref Xinterval)) { return; }
             if (!DA.GetData<Interval>(2, ref Yinterval)) { return; }
 
-            //Only generate points if the interval has changed, because the otherwise the paths will regenerate every iteration.
-            if (m_iter || Xinterval != pi_x || Yinterval != pi_y)
+            //Only generate points if the interval or the count of vectors has changed, because the otherwise the paths will regenerate every iteration.
+            if (m_iter || Xinterval != pi_x || Yinterval != pi_y || tracepts.BranchCount != Vectors.PathCount || tracepts.DataCount != Vectors.DataCount)
             {
                 tracepts.Clear();
 

@@ -200,7 +200,7 @@ namespace Firefly_X
 				comp.ExpireSolution(true);
 			}
 
-			if (RewindButton.Contains(e.CanvasLocation))
+			if (RewindButton.Contains(e.CanvasLocation) && DrawVideo)
 			{
 				Video_Input comp;
 				comp = (Video_Input)this.DocObject;

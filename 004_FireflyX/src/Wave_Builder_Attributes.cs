@@ -353,7 +353,7 @@ namespace Firefly_X
 
             if (MiniControl.MouseCapturingObject != null)
             {
-                MiniControl.MouseCapturingObject.OnMouseUp(e.CanvasX, e.CanvasY, e.Button);
+                MiniControl.MouseCapturingObject.OnMouseUp(x_inner, y_inner, e.Button);
                 return GH_ObjectResponse.Release;
             }
 

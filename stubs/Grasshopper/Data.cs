@@ -91,6 +91,8 @@ namespace Grasshopper
     private readonly Dictionary<GH_Path, List<T>> m_branches = new Dictionary<GH_Path, List<T>>();
 
     public IList<GH_Path> Paths { get { return m_paths; } }
+    public int BranchCount { get { return m_paths.Count; } }
+    public int DataCount { get { return m_branches.Values.Sum(b => b.Count); } }
 
     public List<T> Branch(GH_Path path)
     {
