@@ -51,12 +51,12 @@ namespace Tests
       return h;
     }
 
-    /// <summary>Deletes the stream and brings it back with its wire, as an undo does, then solves all.</summary>
-    private static void Undelete(Host h)
+    /// <summary>Deletes a component and brings it back with its wires, as an undo does, then solves all.</summary>
+    private static void Undelete(Host h, string name, params string[] wires)
     {
-      h.Run("delete k");
-      h.Document.AddObject(h["k"], false);
-      h.Run("wire k.B parts.Bmp");
+      h.Run("delete " + name);
+      h.Document.AddObject(h[name], false);
+      foreach (string wire in wires) h.Run(wire);
       h.Run("solve 1 1");
     }
 
@@ -71,7 +71,7 @@ namespace Tests
       h.Run("menu k 80px x 60px");
       Until(h, () => (int)h.Output("parts.Rx")[0] == 80);
       // Brought back after a delete, it takes frames again (more than the one it may have left).
-      Undelete(h);
+      Undelete(h, "k", "wire k.B parts.Bmp");
       h.Run("menu k 160px x 120px");
       Until(h, () => (int)h.Output("parts.Rx")[0] == 160);
       h.Run("menu k 80px x 60px");
@@ -91,7 +91,7 @@ namespace Tests
       Until(h, () => (int)h.Output("parts.Rx")[0] > 0);
       // Grey is the inverted depth: 1600 mm gives ~100 = 155.
       Assert.Equal(new object[] { 155, 205 }, new[] { h.Output("parts.G")[0], h.Output("parts.G")[159] });
-      Undelete(h);
+      Undelete(h, "k", "wire k.B parts.Bmp");
       h.Run("set k.C true");
       Until(h, () => h.Output("parts.G").Count > 0 && (int)h.Output("parts.G")[0] != 155);
       h.Run("set k.C false");
@@ -151,7 +151,7 @@ namespace Tests
       h.Run("render " + Path.GetTempFileName() + ".png");
       // Deleted, brought back and deleted again beside a mesh, it leaves the sensor open.
       h.Run("add m Kinect V2 Mesh Reconstruction");
-      Undelete(h);
+      Undelete(h, "k", "wire k.B parts.Bmp");
       h.Run("delete k");
       Assert.True(Firefly.Kinect.V2.KinectManager.Sensor.IsOpen);
       h.Close();
@@ -172,9 +172,7 @@ namespace Tests
       // Deleted, brought back and deleted again beside a video stream, it leaves the sensor open.
       h.Run("add k Kinect V2 Video Stream");
       h.Run("solve");
-      h.Run("delete m");
-      h.Document.AddObject(h["m"], false);
-      h.Run("solve 1 1");
+      Undelete(h, "m");
       h.Run("delete m");
       Assert.True(Firefly.Kinect.V2.KinectManager.Sensor.IsOpen);
       h.Close();

@@ -22,13 +22,21 @@ namespace Tests
       }
     }
 
-    /// <summary>Another program holding a UDP port (Mono's own sockets may share one).</summary>
-    private static Process Hold(int port)
+    /// <summary>
+    /// Runs the definition while another program holds the UDP port (Mono's own sockets may share
+    /// one); the port is free again afterwards.
+    /// </summary>
+    private static Host WhilePortHeld(int port, params string[] lines)
     {
-      Process holder = Process.Start(new ProcessStartInfo("python3", "-c \"import socket, time; s = socket.socket(socket.AF_INET, socket.SOCK_DGRAM); " +
-        "s.bind(('', " + port + ")); print('bound', flush=True); time.sleep(60)\"") { UseShellExecute = false, RedirectStandardOutput = true });
-      holder.StandardOutput.ReadLine();
-      return holder;
+      using (Process holder = Process.Start(new ProcessStartInfo("python3", "-c \"import socket, time; s = socket.socket(socket.AF_INET, socket.SOCK_DGRAM); " +
+        "s.bind(('', " + port + ")); print('bound', flush=True); time.sleep(60)\"") { UseShellExecute = false, RedirectStandardOutput = true }))
+      {
+        holder.StandardOutput.ReadLine();
+        Host h = Definition.Run(lines);
+        holder.Kill();
+        holder.WaitForExit();
+        return h;
+      }
     }
 
     [Fact]
@@ -64,12 +72,7 @@ namespace Tests
       using (UdpClient again = new UdpClient(new IPEndPoint(IPAddress.Any, port))) { }
       // Started while its port is taken, it binds on a later solve once the port is free.
       port = FreePort();
-      using (Process holder = Hold(port))
-      {
-        h = Definition.Run("add l UDP Listener", "set l.Port " + port, "dialog OK", "solve");
-        holder.Kill();
-        holder.WaitForExit();
-      }
+      h = WhilePortHeld(port, "add l UDP Listener", "set l.Port " + port, "dialog OK", "solve");
       h.Run("solve 1 1");
       using (UdpClient peer = new UdpClient())
         peer.Send(Encoding.ASCII.GetBytes("pong"), 4, new IPEndPoint(IPAddress.Loopback, port));
@@ -105,12 +108,7 @@ namespace Tests
       // Started while its port is taken, it binds on a later solve once the port is free; four
       // floats read back with decimal points, whatever the culture.
       int port = FreePort();
-      using (Process holder = Hold(port))
-      {
-        h = Definition.Run("add l OSC Listener", "set l.Port " + port, "dialog OK", "solve");
-        holder.Kill();
-        holder.WaitForExit();
-      }
+      h = WhilePortHeld(port, "add l OSC Listener", "set l.Port " + port, "dialog OK", "solve");
       h.Run("solve 1 1");
       CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
       try
