@@ -115,7 +115,7 @@ internal partial class Module1
 	/// <summary>
 	/// Constructs a video manager in place.
 	/// </summary>
-	internal static unsafe C_video_manager* amr(C_video_manager* c)
+	internal static unsafe C_video_manager* ConstructVideoManager(C_video_manager* c)
 	{
 		c->motion.rx = 0;
 		c->motion.ry = 0;
@@ -126,10 +126,10 @@ internal partial class Module1
 	/// <summary>
 	/// Destroys a video manager: stops its source and frees its state.
 	/// </summary>
-	internal static unsafe void aml(C_video_manager* c)
+	internal static unsafe void DestroyVideoManager(C_video_manager* c)
 	{
 		if (c->state == IntPtr.Zero) return;
-		amm(c);
+		StopVideo(c);
 		GCHandle.FromIntPtr(c->state).Free();
 		c->state = IntPtr.Zero;
 	}
@@ -137,11 +137,6 @@ internal partial class Module1
 	internal static unsafe C_video_state VideoState(C_video_manager* c)
 	{
 		return c->state == IntPtr.Zero ? null : (C_video_state)GCHandle.FromIntPtr(c->state).Target;
-	}
-
-	internal static unsafe void amv(C_motionbuffers* c, int _rx, int _ry)
-	{
-		MotionBuffersResize(c, _rx, _ry);
 	}
 
 	/// <summary>
@@ -160,7 +155,7 @@ internal partial class Module1
 	/// <summary>
 	/// Starts camera camId at the processed resolution; false when there is no such camera.
 	/// </summary>
-	internal static unsafe bool amo(C_video_manager* c, int _rx, int _ry, int _camid)
+	internal static unsafe bool StartCamera(C_video_manager* c, int _rx, int _ry, int _camid)
 	{
 		VideoSource source = VideoSource.OpenCamera(_camid);
 		if (source == null) return false;
@@ -183,7 +178,7 @@ internal partial class Module1
 	/// <summary>
 	/// Stops the camera or file.
 	/// </summary>
-	internal static unsafe void amm(C_video_manager* c)
+	internal static unsafe void StopVideo(C_video_manager* c)
 	{
 		C_video_state state = VideoState(c);
 		if (state == null) return;

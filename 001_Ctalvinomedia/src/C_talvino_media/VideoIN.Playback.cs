@@ -67,7 +67,7 @@ namespace C_talvino_media
             if (TheVideoMan == null) return false;
             if (!Module1.StartFile(TheVideoMan, _path))
             {
-                Module1.amm(TheVideoMan);
+                Module1.StopVideo(TheVideoMan);
                 return false;
             }
             SetResolution(_rx, _ry);

@@ -34,7 +34,7 @@ namespace C_talvino_media
             bool constructed = false;
             try
             {
-                created = memory != null ? Module1.amr(memory) : null;
+                created = memory != null ? Module1.ConstructVideoManager(memory) : null;
                 constructed = true;
             }
             finally
@@ -56,7 +56,7 @@ namespace C_talvino_media
                 // freeing it again.
                 if ( (videoMan = TheVideoMan) != null )
                 {
-                    Module1.aml(videoMan);
+                    Module1.DestroyVideoManager(videoMan);
                     Module1.delete(videoMan);
                 }
             }
@@ -77,7 +77,7 @@ namespace C_talvino_media
             {
                 if ( videoMan != null )
                 {
-                    Module1.amv((C_motionbuffers*)videoMan, _rx, _ry);
+                    Module1.MotionBuffersResize((C_motionbuffers*)videoMan, _rx, _ry);
                 }
             }
         }
@@ -96,7 +96,7 @@ namespace C_talvino_media
                 else
                 {
                     // This overload passes 0 where the other overload passes the device's CamId.
-                    return Module1.amo(videoMan, ResolutionX, ResolutionY, 0);
+                    return Module1.StartCamera(videoMan, ResolutionX, ResolutionY, 0);
                 }
             }
         }
@@ -115,7 +115,7 @@ namespace C_talvino_media
                 else
                 {
                     // _device must not be null, since its CamId is read here.
-                    return Module1.amo(videoMan, ResolutionX, ResolutionY, _device.CamId);
+                    return Module1.StartCamera(videoMan, ResolutionX, ResolutionY, _device.CamId);
                 }
             }
         }
@@ -129,7 +129,7 @@ namespace C_talvino_media
             {
                 if ( videoMan != null )
                 {
-                    Module1.amm(videoMan);
+                    Module1.StopVideo(videoMan);
                 }
             }
         }
