@@ -27,10 +27,10 @@ namespace C_talvino_media
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool c)
+        protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Both paths call Clear, so finalization releases the same native state as Dispose.
-            if ( c )
+            if ( disposing )
             {
                 Clear();
             }

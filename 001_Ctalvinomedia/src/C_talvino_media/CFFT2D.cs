@@ -32,11 +32,11 @@ namespace C_talvino_media
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool c)
+        protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Both paths call Clear, so the finalizer releases the same native state as an
             // explicit Dispose.
-            if ( c )
+            if ( disposing )
             {
                 Clear();
             }

@@ -30,11 +30,10 @@ namespace C_talvino_media
             // is set only after construction returns. A null allocation leaves TheVideoMan null,
             // so later calls do nothing or return false.
             C_video_manager* memory = (C_video_manager*)Module1.@new((ulong)sizeof(C_video_manager));
-            C_video_manager* created;
             bool constructed = false;
             try
             {
-                created = memory != null ? Module1.ConstructVideoManager(memory) : null;
+                TheVideoMan = memory != null ? Module1.ConstructVideoManager(memory) : null;
                 constructed = true;
             }
             finally
@@ -44,21 +43,16 @@ namespace C_talvino_media
                     Module1.delete(memory);
                 }
             }
-            TheVideoMan = created;
         }
 
         private unsafe void ReleaseVideoManager()
         {
-            C_video_manager* videoMan;
-            unsafe
+            // Resetting every field below lets a second call find a null manager and skip
+            // freeing it again.
+            if ( TheVideoMan != null )
             {
-                // Resetting every field below lets a second call find a null manager and skip
-                // freeing it again.
-                if ( (videoMan = TheVideoMan) != null )
-                {
-                    Module1.DestroyVideoManager(videoMan);
-                    Module1.delete(videoMan);
-                }
+                Module1.DestroyVideoManager(TheVideoMan);
+                Module1.delete(TheVideoMan);
             }
             TheVideoMan = null;
             _ResX = 0;
@@ -70,67 +64,45 @@ namespace C_talvino_media
 
         public unsafe void SetResolution(int _rx, int _ry)
         {
-            C_video_manager* videoMan;
-            unsafe { videoMan = TheVideoMan; }
-
-            unsafe
+            if ( TheVideoMan != null )
             {
-                if ( videoMan != null )
-                {
-                    Module1.MotionBuffersResize((C_motionbuffers*)videoMan, _rx, _ry);
-                }
+                Module1.MotionBuffersResize((C_motionbuffers*)TheVideoMan, _rx, _ry);
             }
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool StartCamera(int ResolutionX, int ResolutionY)
         {
-            C_video_manager* videoMan;
-            unsafe { videoMan = TheVideoMan; }
-            unsafe
+            if ( TheVideoMan == null )
             {
-                if ( videoMan == null )
-                {
-                    return false;
-                }
-                else
-                {
-                    // This overload passes 0 where the other overload passes the device's CamId.
-                    return Module1.StartCamera(videoMan, ResolutionX, ResolutionY, 0);
-                }
+                return false;
+            }
+            else
+            {
+                // This overload passes 0 where the other overload passes the device's CamId.
+                return Module1.StartCamera(TheVideoMan, ResolutionX, ResolutionY, 0);
             }
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool StartCamera(VideoCaptureDevice _device, int ResolutionX, int ResolutionY)
         {
-            C_video_manager* videoMan;
-            unsafe { videoMan = TheVideoMan; }
-            unsafe
+            if ( TheVideoMan == null )
             {
-                if ( videoMan == null )
-                {
-                    return false;
-                }
-                else
-                {
-                    // _device must not be null, since its CamId is read here.
-                    return Module1.StartCamera(videoMan, ResolutionX, ResolutionY, _device.CamId);
-                }
+                return false;
+            }
+            else
+            {
+                // _device must not be null, since its CamId is read here.
+                return Module1.StartCamera(TheVideoMan, ResolutionX, ResolutionY, _device.CamId);
             }
         }
 
         public unsafe void Stop()
         {
-            C_video_manager* videoMan;
-            unsafe { videoMan = TheVideoMan; }
-
-            unsafe
+            if ( TheVideoMan != null )
             {
-                if ( videoMan != null )
-                {
-                    Module1.StopVideo(videoMan);
-                }
+                Module1.StopVideo(TheVideoMan);
             }
         }
 
@@ -201,10 +173,10 @@ namespace C_talvino_media
                 // For a width of 640, nx runs from 0 to 639/640, about 0.998, so the normalised
                 // coordinates never reach 1.
                 double _xconv = 1.0 / _ResX;
-                double _yconv = 1.0 / (double)_ResY;
+                double _yconv = 1.0 / _ResY;
                 for ( int i = 0; i < _ResY; i++ )
                 {
-                    double _ny = (double)i * _yconv;
+                    double _ny = i * _yconv;
                     for ( int j = 0; j < _ResX; j++ )
                     {
                         if ( j != 0 )
@@ -225,7 +197,7 @@ namespace C_talvino_media
                         {
                             Pixels[i, j].up = Pixels[i + 1, j];
                         }
-                        Pixels[i, j].nx = (double)j * _xconv;
+                        Pixels[i, j].nx = j * _xconv;
                         Pixels[i, j].ny = _ny;
                     }
                 }
@@ -235,9 +207,9 @@ namespace C_talvino_media
         /// <summary>
         /// Only the explicit Dispose path releases the native manager.
         /// </summary>
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool c)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if ( c )
+            if ( disposing )
             {
                 ReleaseVideoManager();
             }
