@@ -25,7 +25,7 @@ internal partial class Module1
 	{
 		// Scales a -1..1 level to 16-bit; for example 0.5 becomes 16383, since the int cast
 		// truncates toward zero.
-		SetSampleRaw(c, _i, (short)(int)(_ls * 32767), (short)(int)(_rs * 32767));
+		SetSampleRaw(c, _i, (short)(int)(_ls * short.MaxValue), (short)(int)(_rs * short.MaxValue));
 	}
 
 	internal static void InitReciprocalLn2Second()
