@@ -97,7 +97,7 @@ namespace Firefly_Kinect
                                 Point3d p = FireflyBitmap.pixels[x, y].dp;
                                 p.Transform(rotatetransform);
                                 dpt.Add(p);
-                                dpc.Add(new GH_Colour(Color.FromArgb((int)FireflyBitmap.pixels[x, y].A, (int)FireflyBitmap.pixels[x, y].R, (int)FireflyBitmap.pixels[x, y].G, (int)FireflyBitmap.pixels[x, y].B)));
+                                dpc.Add(new GH_Colour(Color.FromArgb(FireflyBitmap.pixels[x, y].A, FireflyBitmap.pixels[x, y].R, FireflyBitmap.pixels[x, y].G, FireflyBitmap.pixels[x, y].B)));
                             }
 						}
                     }

@@ -442,7 +442,6 @@ namespace Firefly_Kinect
 
                 int mypx = 0;
 
-                int tooNearDepth = kinectSensor.DepthStream.TooNearDepth;
                 int tooFarDepth = kinectSensor.DepthStream.TooFarDepth;
                 int unknownDepth = kinectSensor.DepthStream.UnknownDepth;
 

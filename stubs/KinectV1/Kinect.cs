@@ -47,7 +47,6 @@ namespace Microsoft.Kinect
   {
     public bool IsEnabled { get; private set; }
     public void Enable(DepthImageFormat format) { IsEnabled = true; }
-    public int TooNearDepth { get { return 0; } }
     public int TooFarDepth { get { return 4095; } }
     public int UnknownDepth { get { return -1; } }
   }
