@@ -128,7 +128,6 @@ namespace Firefly.Kinect.V2
 
                 for (int i = 0; i < KinectManager.CameraPoints.Length; i++)
                 {
-                    var xy = KinectManager.CameraPoints[i];
                     // Sensor Y and Z are swapped so the camera's depth axis becomes the world Y
                     // axis and the sensor's up axis becomes world Z.
                     var vec = new Vector3d(KinectManager.CameraPoints[i].X, KinectManager.CameraPoints[i].Z, KinectManager.CameraPoints[i].Y);
@@ -152,7 +151,7 @@ namespace Firefly.Kinect.V2
                     int cindex = KinectManager.ColorIndex[i];
                     // KColors holds 4 bytes per colour pixel in B,G,R,A order, so the pixel at
                     // cindex 10 reads bytes 42, 41 and 40 as red, green and blue.
-                    m_Mesh.VertexColors.SetColor(i, (int)KinectManager.KColors[cindex * 4 + 2], (int)KinectManager.KColors[cindex * 4 + 1], (int)KinectManager.KColors[cindex * 4]);
+                    m_Mesh.VertexColors.SetColor(i, KinectManager.KColors[cindex * 4 + 2], KinectManager.KColors[cindex * 4 + 1], KinectManager.KColors[cindex * 4]);
                 }
                 m_Mesh.FaceNormals.ComputeFaceNormals();
                 m_Mesh.Normals.ComputeNormals();

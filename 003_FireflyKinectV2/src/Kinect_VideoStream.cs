@@ -42,8 +42,8 @@ namespace Firefly.Kinect.V2
          /// <summary>
          /// Full frame size of the chosen stream; the output is this size divided by dn_sample.
          /// </summary>
-         public int img_Width = 1920;
-         public int img_Height = 1080;
+         public int img_Width = KinectManager.CWidth;
+         public int img_Height = KinectManager.CHeight;
          /// <summary>
          /// Downsampling step: with the default colour stream at 5 the output is 1920/5 x 1080/5 =
          /// 384x216.
@@ -152,8 +152,8 @@ namespace Firefly.Kinect.V2
       _vidDepth = false;
             _vidIR = false;
 
-      img_Width = 1920;
-      img_Height = 1080;
+      img_Width = KinectManager.CWidth;
+      img_Height = KinectManager.CHeight;
 
       // Switching input resets the resolution to that input's default, so the step always matches
       // the new frame size.
@@ -183,8 +183,8 @@ namespace Firefly.Kinect.V2
             _vidIR = false;
 
 
-      img_Width = 512;
-      img_Height = 424;
+      img_Width = KinectManager.DWidth;
+      img_Height = KinectManager.DHeight;
 
       // Depth defaults to the medium step, giving 512/2 x 424/2 = 256x212.
       _vres0 = false;
@@ -211,8 +211,8 @@ namespace Firefly.Kinect.V2
             _vidIR = true;
 
 
-            img_Width = 512;
-            img_Height = 424;
+            img_Width = KinectManager.DWidth;
+            img_Height = KinectManager.DHeight;
 
             _vres0 = false;
             _vres1 = true;
