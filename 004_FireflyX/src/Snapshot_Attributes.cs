@@ -246,7 +246,7 @@ namespace Firefly_X
             {
                 rb = null;
                 // Ends the capture that began in RespondToMouseDown.
-                return GH_ObjectResponse.ReleaseLeft;
+                return GH_ObjectResponse.Release;
             }
 
             return base.RespondToMouseUp(sender, e);
