@@ -272,40 +272,40 @@ public class Bitmap_Sampler : GH_Component
                     if (Bitmap_Filter == (int)BITMAP_FILTER.COLORS)
                     {
                         // Set Output
-                        Color tempcolor = Color.FromArgb((int)f_bmp.pixels[x, y].R, (int)f_bmp.pixels[x, y].G, (int)f_bmp.pixels[x, y].B);
+                        Color tempcolor = Color.FromArgb(f_bmp.pixels[x, y].R, f_bmp.pixels[x, y].G, f_bmp.pixels[x, y].B);
                         DA.SetData(0, tempcolor);
                     }
                     else if (Bitmap_Filter == (int)BITMAP_FILTER.RED)
                     {
-                        int value = (int)f_bmp.pixels[x, y].R;
+                        int value = f_bmp.pixels[x, y].R;
 
                         // Set Output
                         DA.SetData(0, value);
                     }
                     else if (Bitmap_Filter == (int)BITMAP_FILTER.GREEN)
                     {
-                        int value = (int)f_bmp.pixels[x, y].G;
+                        int value = f_bmp.pixels[x, y].G;
 
                         // Set Output
                         DA.SetData(0, value);
                     }
                     else if (Bitmap_Filter == (int)BITMAP_FILTER.BLUE)
                     {
-                        int value = (int)f_bmp.pixels[x, y].B;
+                        int value = f_bmp.pixels[x, y].B;
 
                         // Set Output
                         DA.SetData(0, value);
                     }
                     else if (Bitmap_Filter == (int)BITMAP_FILTER.ALPHA)
                     {
-                        int value = (int)f_bmp.pixels[x, y].A;
+                        int value = f_bmp.pixels[x, y].A;
 
                         // Set Output
                         DA.SetData(0, value);
                     }
                     else if (Bitmap_Filter == (int)BITMAP_FILTER.HUE)
                     {
-                        Color tempcolor = Color.FromArgb((int)f_bmp.pixels[x, y].R, (int)f_bmp.pixels[x, y].G, (int)f_bmp.pixels[x, y].B);
+                        Color tempcolor = Color.FromArgb(f_bmp.pixels[x, y].R, f_bmp.pixels[x, y].G, f_bmp.pixels[x, y].B);
                         float hue = tempcolor.GetHue();
                         // GetHue returns degrees from 0 up to 360. Dividing by 360 puts hue in the
                         // same 0..1 range as saturation and brightness, so 180 degrees becomes
@@ -316,7 +316,7 @@ public class Bitmap_Sampler : GH_Component
                     }
                     else if (Bitmap_Filter == (int)BITMAP_FILTER.SATURATION)
                     {
-                        Color tempcolor = Color.FromArgb((int)f_bmp.pixels[x, y].R, (int)f_bmp.pixels[x, y].G, (int)f_bmp.pixels[x, y].B);
+                        Color tempcolor = Color.FromArgb(f_bmp.pixels[x, y].R, f_bmp.pixels[x, y].G, f_bmp.pixels[x, y].B);
                         float saturation = tempcolor.GetSaturation();
 
                         // Set Output
@@ -324,7 +324,7 @@ public class Bitmap_Sampler : GH_Component
                     }
                     else if (Bitmap_Filter == (int)BITMAP_FILTER.BRIGHTNESS)
                     {
-                        Color tempcolor = Color.FromArgb((int)f_bmp.pixels[x, y].R, (int)f_bmp.pixels[x, y].G, (int)f_bmp.pixels[x, y].B);
+                        Color tempcolor = Color.FromArgb(f_bmp.pixels[x, y].R, f_bmp.pixels[x, y].G, f_bmp.pixels[x, y].B);
                         // GetBrightness returns HSL lightness in 0..1, which is not the HSV value.
                         float brightness = tempcolor.GetBrightness();
 

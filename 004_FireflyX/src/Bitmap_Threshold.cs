@@ -69,7 +69,7 @@ namespace Firefly_X
                         {
                             double u = (gray_r * theBitmap.pixels[i, j].R) + (gray_g * theBitmap.pixels[i, j].G) + (gray_b * theBitmap.pixels[i, j].B);
                          
-                            u = theBitmap.ClampNum(u, (byte)0, (byte)255);
+                            u = theBitmap.ClampNum(u, 0, 255);
                             u *= scaleByte;
 
                             if (u >= threshold_val)

@@ -121,7 +121,7 @@ namespace Firefly_X
 
                     for (int i = 0; i < n_seeds; i++)
                     {
-                        int post_count = (int)tracers[i].Count;
+                        int post_count = tracers[i].Count;
 
                         // The last point, less the interval's start, is divided by the field size and
                         // clamped to [0, 1]. Example: x = 12 with Sx 0..24 gives 0.5.
@@ -139,13 +139,13 @@ namespace Firefly_X
 
                         // This index is clamped to Rx − 1, because UU = 1 would otherwise index
                         // one past the last column.
-                        int uu = (int)(UU * (double)theBitmap.Rx);
+                        int uu = (int)(UU * theBitmap.Rx);
                         if (uu <= 0)
                             uu = 0;
                         else if (uu >= theBitmap.Rx)
                             uu = theBitmap.Rx - 1;
 
-                        int vu = (int)(VU * (double)theBitmap.Ry);
+                        int vu = (int)(VU * theBitmap.Ry);
                         if (vu <= 0)
                             vu = 0;
                         else if (vu >= theBitmap.Ry)

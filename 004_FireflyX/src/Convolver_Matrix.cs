@@ -96,7 +96,7 @@ namespace Firefly_X
         public void OnDocRemoved(GH_DocumentServer ds, GH_Document doc)
         {
             GH_Document document = this.OnPingDocument();
-            if (document != null && !object.ReferenceEquals((object)document, (object)doc))
+            if (document != null && !object.ReferenceEquals(document, doc))
                 return;
             this.UnregisterEvents();
         }
@@ -106,7 +106,7 @@ namespace Firefly_X
         /// </summary>
         public void ObjectsDeleted(object sender, GH_DocObjectEventArgs e)
         {
-            if (!e.Objects.Contains((IGH_DocumentObject)this))
+            if (!e.Objects.Contains(this))
                 return;
             this.UnregisterEvents();
         }
@@ -152,10 +152,10 @@ namespace Firefly_X
 
                 // Copy scaling factor and offset into local variables
                 double sf = this.m_sf;
-                double off = (double)this.m_off;
+                double off = this.m_off;
 
                 // Create kernel
-                double[,] k = new double[,] { { (double)this.m_00, (double)this.m_01, (double)this.m_02 }, { (double)this.m_10, (double)this.m_11, (double)this.m_12 }, { (double)this.m_20, (double)this.m_21, (double)this.m_22 } };
+                double[,] k = new double[,] { { this.m_00, this.m_01, this.m_02 }, { this.m_10, this.m_11, this.m_12 }, { this.m_20, this.m_21, this.m_22 } };
                 try
                 {
                     // Get Bitmap from bmp
@@ -175,11 +175,11 @@ namespace Firefly_X
                     }
 
                     // Apply the filter for each pixel in x and y direction
-                    for (int py = 0; py < (int)theBitmap.Ry; ++py)
+                    for (int py = 0; py < theBitmap.Ry; ++py)
                     {
                         // Sums are read from tmpBitmap and written to theBitmap, so every pixel
                         // sees its unfiltered neighbours, never already-filtered ones.
-                        for (int px = 0; px < (int)theBitmap.Rx; ++px)
+                        for (int px = 0; px < theBitmap.Rx; ++px)
                         {
                             // We use doubles to avoid any overflows resulting from precision issues
                             double r = 0,

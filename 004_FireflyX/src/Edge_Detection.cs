@@ -89,11 +89,11 @@ namespace Firefly_X
                     }
 
                     // Apply the filter for each pixel in x and y direction
-                    for (int py = 0; py < (int)theBitmap.Ry; ++py)
+                    for (int py = 0; py < theBitmap.Ry; ++py)
                     {
                         // Reads come from tmpBitmap, so results never feed back into neighbouring
                         // pixels.
-                        for (int px = 0; px < (int)theBitmap.Rx; ++px)
+                        for (int px = 0; px < theBitmap.Rx; ++px)
                         {
                             // We use doubles to avoid any overflows resulting from precision issues
                             double r = 0,

@@ -106,9 +106,9 @@ namespace Firefly_X
 
                                 // Reads always come from SrcBmp, never from theBitmap, so output
                                 // pixels already written do not feed later neighbours.
-                                R += (double)(SrcBmp.pixels[x, y].R) * filter[dx, dy];   
-                                G += (double)(SrcBmp.pixels[x, y].G) * filter[dx, dy];
-                                B += (double)(SrcBmp.pixels[x, y].B) * filter[dx, dy];
+                                R += SrcBmp.pixels[x, y].R * filter[dx, dy];   
+                                G += SrcBmp.pixels[x, y].G * filter[dx, dy];
+                                B += SrcBmp.pixels[x, y].B * filter[dx, dy];
                             }
                         }
                         

@@ -169,7 +169,7 @@ namespace Firefly_X
                         gSum /= numPixelsConsidered;
                         bSum /= numPixelsConsidered;
 
-                        vSum /= (double)(numPixelsConsidered);
+                        vSum /= numPixelsConsidered;
                     }
 
 

@@ -73,7 +73,7 @@ namespace Firefly_X
                 // After the first solve the first item copies the source pixels into the existing
                 // buffer rather than allocating a new bitmap.
                 if (theBitmap == null || DA.Iteration > 0)
-                    theBitmap = bmpSource.Clone() as Firefly_Bridge.Firefly_Bitmap;
+                    theBitmap = bmpSource.Clone();
                 else
                     bmpSource.CopyPixelsTo(ref theBitmap);
 

@@ -75,14 +75,14 @@ namespace Firefly_X
 
                 Firefly_Bitmap theInputBitmap = (Firefly_Bitmap)bitmap.Value;
                 if (theBitmap == null)
-                    theBitmap = (Firefly_Bitmap)theInputBitmap.Clone();
+                    theBitmap = theInputBitmap.Clone();
                 else
                     theInputBitmap.CopyPixelsTo(ref theBitmap);
 
                 // Spacing puts the first pixel at the origin and the last at the full length, e.g.
                 // 24 / (80 - 1) ≈ 0.304 for an 80-pixel-wide bitmap.
-                double x_delta = lengthX / (double)(theBitmap.Rx - 1);
-                double y_delta = lengthY / (double)(theBitmap.Ry - 1);
+                double x_delta = lengthX / (theBitmap.Rx - 1);
+                double y_delta = lengthY / (theBitmap.Ry - 1);
 
                 DataTree<Line> vectorLVF = new DataTree<Line>();
                 DataTree<Vector3d> vectorV = new DataTree<Vector3d>();

@@ -59,7 +59,7 @@ namespace Firefly_X
                     // Get the input Bitmap
                     Firefly_Bitmap theInputBitmap = (Firefly_Bitmap)bitmap.Value;
                     if (theBitmap == null || DA.Iteration > 0)
-                        theBitmap = (Firefly_Bitmap)theInputBitmap.Clone();
+                        theBitmap = theInputBitmap.Clone();
                     else
                         theInputBitmap.CopyPixelsTo(ref theBitmap);
 

@@ -66,7 +66,7 @@ namespace Firefly_X
                     // Get the input Bitmap
                     Firefly_Bitmap theInputBitmap = (Firefly_Bitmap)bitmap.Value;
                     if (theBitmap == null || DA.Iteration > 0)
-                        theBitmap = (Firefly_Bitmap)theInputBitmap.Clone();
+                        theBitmap = theInputBitmap.Clone();
                     else
                         theInputBitmap.CopyPixelsTo(ref theBitmap);
 
@@ -89,9 +89,9 @@ namespace Firefly_X
                                     int xIdx = ((x - 1 + i) + theBitmap.Rx) % theBitmap.Rx;
                                     int yIdx = ((y - 1 + j) + theBitmap.Ry) % theBitmap.Ry;
                                   
-                                    resultR += (double)theInputBitmap.pixels[xIdx, yIdx].R * theConvolutionMatrix[i, j];
-                                    resultG += (double)theInputBitmap.pixels[xIdx, yIdx].G * theConvolutionMatrix[i, j];
-                                    resultB += (double)theInputBitmap.pixels[xIdx, yIdx].B * theConvolutionMatrix[i, j];
+                                    resultR += theInputBitmap.pixels[xIdx, yIdx].R * theConvolutionMatrix[i, j];
+                                    resultG += theInputBitmap.pixels[xIdx, yIdx].G * theConvolutionMatrix[i, j];
+                                    resultB += theInputBitmap.pixels[xIdx, yIdx].B * theConvolutionMatrix[i, j];
                                 }
                             }
 

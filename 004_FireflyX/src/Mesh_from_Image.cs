@@ -80,7 +80,7 @@ namespace Firefly_X {
                 // CreateFromPlane lays out vertices, or heights land on the wrong vertices.
                 for (j = 0; j < theBitmap.Ry; j++) {
                     for (i = 0; i < theBitmap.Rx; i++) {
-                        double lum = rw * (double)theBitmap.pixels[i, j].R + gw * (double)theBitmap.pixels[i, j].G + bw * (double)theBitmap.pixels[i, j].B;
+                        double lum = rw * theBitmap.pixels[i, j].R + gw * theBitmap.pixels[i, j].G + bw * theBitmap.pixels[i, j].B;
                         int InstColor = (int)lum;
                         if (InstColor < 0) { InstColor = 0; } else if (InstColor > 255) { InstColor = 255; }
                         // Height uses the unclamped lum. With z=1, a white pixel rises 2.55 units.
@@ -91,7 +91,7 @@ namespace Firefly_X {
                             zmesh.VertexColors.Add(InstColor, InstColor, InstColor);
                         }
                         else {
-                            zmesh.VertexColors.Add((int)theBitmap.pixels[i, j].R, (int)theBitmap.pixels[i, j].G, (int)theBitmap.pixels[i, j].B);
+                            zmesh.VertexColors.Add(theBitmap.pixels[i, j].R, theBitmap.pixels[i, j].G, theBitmap.pixels[i, j].B);
                         }
 
 

@@ -78,7 +78,7 @@ namespace Firefly_X
                 // that visible at once.
                 m_capturing = true;
 
-                ((IGH_DocumentObject)Owner).OnDisplayExpired(true);
+                Owner.OnDisplayExpired(true);
                 // Capture sends the matching mouse-up here even if it happens outside the button.
                 return GH_ObjectResponse.Capture;
             }
@@ -136,7 +136,7 @@ namespace Firefly_X
                 // Cleared on every handled release, whether or not an upload ran, then redrawn in
                 // the released look.
                 m_capturing = false;
-                ((IGH_DocumentObject)Owner).OnDisplayExpired(true);
+                Owner.OnDisplayExpired(true);
                 return GH_ObjectResponse.Release;
             } //closes capturing
 

@@ -367,7 +367,7 @@ namespace Firefly_X
             double note_interval = (double)(this.InnerRectangle.Width) / (component.NoteBand.Count - 1);
             // 30 x inner height pixels per unit of volume. With a height of 148, a volume of 0.01
             // rises 44.4 px above the baseline.
-            double height_percentage = (double)this.InnerRectangle.Height * (double)30;
+            double height_percentage = (double)this.InnerRectangle.Height * 30;
 
 
             //Graph

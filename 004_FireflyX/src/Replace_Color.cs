@@ -114,11 +114,11 @@ namespace Firefly_X
                         {
                             // A pixel must fall inside the window on R, G and B together. Bounds
                             // below 0 or above 255 simply widen the match.
-                            if (theBitmap.pixels[ng, r].R >= (int)(Cf.Value.R - t) && theBitmap.pixels[ng, r].R <= (int)(Cf.Value.R + t))
+                            if (theBitmap.pixels[ng, r].R >= Cf.Value.R - t && theBitmap.pixels[ng, r].R <= Cf.Value.R + t)
                             {
-                                if (theBitmap.pixels[ng, r].G >= (int)(Cf.Value.G - t) && theBitmap.pixels[ng, r].G <= (int)(Cf.Value.G + t))
+                                if (theBitmap.pixels[ng, r].G >= Cf.Value.G - t && theBitmap.pixels[ng, r].G <= Cf.Value.G + t)
                                 {
-                                    if (theBitmap.pixels[ng, r].B >= (int)(Cf.Value.B - t) && theBitmap.pixels[ng, r].B <= (int)(Cf.Value.B + t))
+                                    if (theBitmap.pixels[ng, r].B >= Cf.Value.B - t && theBitmap.pixels[ng, r].B <= Cf.Value.B + t)
                                     {
                                         // Keeps the pixel's offset from the found colour and moves
                                         // it onto the replacement colour. R 110 with Cf 100 and Cr
@@ -132,9 +132,9 @@ namespace Firefly_X
 
                                         // The offset can push a channel past either end, e.g. 250
                                         // + 20, so results are clamped before the byte cast.
-                                        d = theBitmap.ClampNum((double)d, (byte)0, (byte)255);
-                                        e = theBitmap.ClampNum((double)e, (byte)0, (byte)255);
-                                        u = theBitmap.ClampNum((double)u, (byte)0, (byte)255);
+                                        d = theBitmap.ClampNum(d, 0, 255);
+                                        e = theBitmap.ClampNum(e, 0, 255);
+                                        u = theBitmap.ClampNum(u, 0, 255);
 
                                         theBitmap.pixels[ng, r].R = (byte)d;
                                         theBitmap.pixels[ng, r].G = (byte)e;
@@ -154,11 +154,11 @@ namespace Firefly_X
                     {
                         for (n = 0; n < theBitmap.Rx; n++)
                         {
-                            if (theBitmap.pixels[n, l].R >= (int)(Cf.Value.R - t) && theBitmap.pixels[n, l].R <= (int)(Cf.Value.R + t))
+                            if (theBitmap.pixels[n, l].R >= Cf.Value.R - t && theBitmap.pixels[n, l].R <= Cf.Value.R + t)
                             {
-                                if (theBitmap.pixels[n, l].G >= (int)(Cf.Value.G - t) && theBitmap.pixels[n, l].G <= (int)(Cf.Value.G + t))
+                                if (theBitmap.pixels[n, l].G >= Cf.Value.G - t && theBitmap.pixels[n, l].G <= Cf.Value.G + t)
                                 {
-                                    if (theBitmap.pixels[n, l].B >= (int)(Cf.Value.B - t) && theBitmap.pixels[n, l].B <= (int)(Cf.Value.B + t))
+                                    if (theBitmap.pixels[n, l].B >= Cf.Value.B - t && theBitmap.pixels[n, l].B <= Cf.Value.B + t)
                                     {
                                         // In reverse mode, matching pixels keep their source
                                         // values.
@@ -180,9 +180,9 @@ namespace Firefly_X
                             q = theBitmap.pixels[n, l].B - Cf.Value.B;
                             r = Cr.Value.B + q;
 
-                            p = theBitmap.ClampNum((double)p, (byte)0, (byte)255);
-                            m = theBitmap.ClampNum((double)m, (byte)0, (byte)255);
-                            r = theBitmap.ClampNum((double)r, (byte)0, (byte)255);
+                            p = theBitmap.ClampNum(p, 0, 255);
+                            m = theBitmap.ClampNum(m, 0, 255);
+                            r = theBitmap.ClampNum(r, 0, 255);
 
                             theBitmap.pixels[n, l].R = (byte)p;
                             theBitmap.pixels[n, l].G = (byte)m;

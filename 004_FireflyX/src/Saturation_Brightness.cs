@@ -83,18 +83,18 @@ namespace Firefly_X
                         // Reading the held copy in place is fine because each pixel depends only
                         // on itself.
                         double grey = (((theBitmap.pixels[c, r].R) * rW) + ((theBitmap.pixels[c, r].G) * gW) + ((theBitmap.pixels[c, r].B) * bW));
-                        grey = theBitmap.ClampNum(grey, (byte)0, (byte)255);
+                        grey = theBitmap.ClampNum(grey, 0, 255);
 
                         // Each channel is blended toward grey and then scaled by brightness. With
                         // R 200, G 100, B 0 and saturation 0.5, grey is 119 and new R is 100 +
                         // 59.5 = 159.5 at brightness 1. Brightness is not limited, so the clamp
                         // caps results at 255 and turns negative multipliers into 0.
                         double newR = ((theBitmap.pixels[c, r].R * m_sat) + (grey * s_factor)) * m_bri;
-                        newR = theBitmap.ClampNum(newR, (byte)0, (byte)255);
+                        newR = theBitmap.ClampNum(newR, 0, 255);
                         double newG = ((theBitmap.pixels[c, r].G * m_sat) + (grey * s_factor)) * m_bri;
-                        newG = theBitmap.ClampNum(newG, (byte)0, (byte)255);
+                        newG = theBitmap.ClampNum(newG, 0, 255);
                         double newB = ((theBitmap.pixels[c, r].B * m_sat) + (grey * s_factor)) * m_bri;
-                        newB = theBitmap.ClampNum(newB, (byte)0, (byte)255);
+                        newB = theBitmap.ClampNum(newB, 0, 255);
 
                         // The byte cast truncates, so 159.5 is stored as 159.
                         theBitmap.pixels[c, r].R = (byte)newR;

@@ -123,7 +123,7 @@ namespace Firefly_X
 
                 if (delta < CycleTime.TotalMilliseconds)
                 {
-                    normalized_time = ((double)delta) / CycleTime.TotalMilliseconds;
+                    normalized_time = delta / CycleTime.TotalMilliseconds;
                 }
                 else if (repeat)
                 {
