@@ -52,7 +52,6 @@ namespace Firefly_X
             GH_ObjectWrapper GHBitmap = new GH_ObjectWrapper();
             Interval xu = new Interval();
             Interval yu = new Interval();
-            Plane basePlane = Plane.WorldXY;
             int n_seeds = 0;
             bool Rset = false;
 

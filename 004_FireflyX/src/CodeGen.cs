@@ -293,9 +293,8 @@ namespace Firefly_X
 				if (path.Value.Length > 0)
 				{
 					string afp = System.IO.Path.GetFullPath(path.Value);
-					// The user's extension is read but never used; the file always gets ".ino".
+					// The user's extension is dropped; the file always gets ".ino".
 					string fn = System.IO.Path.GetFileNameWithoutExtension(afp);
-					string fe = System.IO.Path.GetExtension(afp);
 					string fp = System.IO.Path.GetDirectoryName(afp);
 
 					if (fn.Length > 0 && fp != null && fp != string.Empty)
@@ -611,8 +610,8 @@ namespace Firefly_X
 					return;
 				}
 			}
-			else if ((((_par.Attributes.Parent).DocObject as GH_Component) as Uno_Read) != null ||
-				  (((_par.Attributes.Parent).DocObject as GH_Component) as Mega_Read) != null)
+			else if (((_par.Attributes.Parent).DocObject as Uno_Read) != null ||
+				  ((_par.Attributes.Parent).DocObject as Mega_Read) != null)
 			{
 				// An output of a Read component becomes a variable name rather than a value. It is
 				// recorded once so that AddReadPinLoopCode declares and reads it at the top of
@@ -622,9 +621,9 @@ namespace Firefly_X
 				if (!m_inputpins.Contains(vp))
 					m_inputpins.Add(vp);
 			}
-			else if ((((_par.Attributes.Parent).DocObject as GH_Component) as Uno_Write) != null)
+			else if (((_par.Attributes.Parent).DocObject as Uno_Write) != null)
 			{
-				Uno_Write uw = ((_par.Attributes.Parent).DocObject as GH_Component) as Uno_Write;
+				Uno_Write uw = (_par.Attributes.Parent).DocObject as Uno_Write;
 				// The first and the last inputs of the write component are skipped. Only inputs
 				// with a wire produce a statement.
 				for (int i = 1; i < uw.Params.Input.Count-1; i++)
@@ -691,9 +690,9 @@ namespace Firefly_X
 					}
 				}
 			}	
-			else if ((_par.Attributes.Parent.DocObject as GH_Component) != null && ((_par.Attributes.Parent.DocObject as GH_Component) as Mega_Write) != null)
+			else if ((_par.Attributes.Parent.DocObject as GH_Component) != null && (_par.Attributes.Parent.DocObject as Mega_Write) != null)
 			{
-				Mega_Write uw = ((_par.Attributes.Parent.DocObject as GH_Component) as Mega_Write);
+				Mega_Write uw = (_par.Attributes.Parent.DocObject as Mega_Write);
 				for (int i = 1; i < uw.Params.Input.Count - 1; i++)
 				{
 					if (uw.Params.Input[i].SourceCount > 0)

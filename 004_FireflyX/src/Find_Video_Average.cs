@@ -95,7 +95,6 @@ namespace Firefly_X
                     Point3d rCentroid = Point3d.Origin;
                     Point3d gCentroid = Point3d.Origin;
                     Point3d bCentroid = Point3d.Origin;
-                    Point3d mCentroid = Point3d.Origin;
 
                     double rSum = 0;
                     double gSum = 0;

@@ -197,8 +197,6 @@ namespace Firefly_X
 
             Rectangle topleft_3 = new Rectangle(x + 1, y + 1, cornerSize.Width - 2, cornerSize.Height - 2);
             Rectangle topright_3 = new Rectangle(x1 + 1, y + 1, cornerSize.Width - 2, cornerSize.Height - 2);
-            Rectangle bottomleft_3 = new Rectangle(x + 1, y1 - 15, cornerSize.Width - 2, cornerSize.Height - 2);
-            Rectangle bottomright_3 = new Rectangle(x1 + 1, y1 - 15, cornerSize.Width - 2, cornerSize.Height - 2);
 
             //shadow
             Rectangle topleft_shadow = new Rectangle(x + shadow, y + shadow, cornerSize.Width + shadow, cornerSize.Height + shadow);
