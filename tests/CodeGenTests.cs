@@ -150,7 +150,7 @@ namespace Tests
       Assert.Contains("double smoothlist_2[3];", c);
       string folder = Definition.Folder(), file = Path.Combine(folder, "calls.cpp");
       File.WriteAllText(file, c);
-      File.Copy(Definition.Root("004_FireflyX", "src", "Resources", "FFCasts.h"), Path.Combine(folder, "FFCasts.h"));
+      File.Copy(Definition.Root("Firefly_X", "src", "Resources", "FFCasts.h"), Path.Combine(folder, "FFCasts.h"));
       Assert.Equal("1 1 0 1 0 1 0 10 10 1 0 5 25 350 12 75 350 19.55 100 1050 26.97 100 ", Gpp(file, true));
     }
   }

@@ -20,7 +20,7 @@ namespace Tests
       System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
       Directory.CreateDirectory(Path.Combine(config, "Grasshopper", "Libraries"));
       File.WriteAllText(Path.Combine(config, "Grasshopper", "Libraries", "fireflysettings.xml"),
-        File.ReadAllText(Root("004_FireflyX", "fireflysettings.xml")).Replace("stubs/Arduino", Root("stubs", "Arduino")));
+        File.ReadAllText(Root("Firefly_X", "fireflysettings.xml")).Replace("stubs/Arduino", Root("stubs", "Arduino")));
     }
 
     /// <summary>A path in the checkout.</summary>
