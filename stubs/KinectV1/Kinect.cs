@@ -141,7 +141,10 @@ namespace Microsoft.Kinect
 
     public void Start()
     {
-      if (m_timer == null) m_timer = new Timer(Deliver, null, 0, Timeout.Infinite);
+      if (m_timer != null) return;
+      // Armed only once assigned: a first delivery that found no timer would never re-arm it.
+      m_timer = new Timer(Deliver, null, Timeout.Infinite, Timeout.Infinite);
+      m_timer.Change(0, Timeout.Infinite);
     }
 
     public void Stop()
