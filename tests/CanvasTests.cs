@@ -162,14 +162,7 @@ namespace Tests
       // Play: the time line re-solves itself until the play head reaches the second bar.
       double start = Bar(h, 1).Time0;
       h.Run("click time 217 17");
-      bool reached = false;
-      for (int i = 0; i < 300 && !reached; i++)
-      {
-        Thread.Sleep(20);
-        h.Document.RunScheduledSolution();
-        reached = h.Output("time.E2").Single().ToString() == "True";
-      }
-      Assert.True(reached);
+      Definition.Until(h, () => h.Output("time.E2").Single().ToString() == "True", 300);
       Assert.InRange(((TimeLine)h["time"]).normalized_time * 5, start, Bar(h, 1).Time1);
       // Pause: nothing more is scheduled.
       h.Run("click time 195 17");

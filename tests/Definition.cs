@@ -45,6 +45,17 @@ namespace Tests
       return folder;
     }
 
+    /// <summary>Runs the document's scheduled solutions until the condition holds (at most tries x 20 ms).</summary>
+    public static void Until(Host h, System.Func<bool> done, int tries = 500)
+    {
+      for (int i = 0; i < tries && !done(); i++)
+      {
+        System.Threading.Thread.Sleep(20);
+        h.Document.RunScheduledSolution();
+      }
+      Assert.True(done());
+    }
+
     public static Host Run(params string[] lines)
     {
       Host host = new Host(TextWriter.Null);

@@ -87,11 +87,7 @@ namespace Tests
         Assert.Equal(new object[] { "100,50,0,0,1000,100,1,0" }, h.Output("q.Out"));
         Assert.Equal(new object[] { "Now writing values to the Arduino board." }, h.Output("q.Msg"));
         // When the board reports motors 1 and 2 done, motor 1 moves on to its next step.
-        for (int i = 0; i < 100 && (string)h.Output("q.Out")[0] != "200,50,0,0,1000,100,1,0"; i++)
-        {
-          Thread.Sleep(20);
-          h.Document.RunScheduledSolution();
-        }
+        Definition.Until(h, () => (string)h.Output("q.Out")[0] == "200,50,0,0,1000,100,1,0", 100);
         Assert.Equal(new object[] { "200,50,0,0,1000,100,1,0" }, h.Output("q.Out"));
         // A garbled report moves no motor, and the stream goes on.
         Firefly.Module1.GetAPort("COM3").SharedStoredValue = "1x";

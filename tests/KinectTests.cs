@@ -32,17 +32,6 @@ namespace Tests
       }
     }
 
-    /// <summary>Runs the document's scheduled solutions until the condition holds (at most 10 s).</summary>
-    private static void Until(Host h, Func<bool> done)
-    {
-      for (int i = 0; i < 500 && !done(); i++)
-      {
-        Thread.Sleep(20);
-        h.Document.RunScheduledSolution();
-      }
-      Assert.True(done());
-    }
-
     private static Host Stream(string component, params string[] lines)
     {
       Host h = Definition.Run("add k " + component, "add parts Bitmap Decompose", "wire k.B parts.Bmp");
@@ -64,18 +53,18 @@ namespace Tests
     public void KinectV1ColorStream()
     {
       Host h = Stream("Kinect V1 Color Stream");
-      Until(h, () => (int)h.Output("parts.Rx")[0] > 0);
+      Definition.Until(h, () => (int)h.Output("parts.Rx")[0] > 0);
       Assert.Equal(new object[] { 160 }, h.Output("parts.Rx"));
       Assert.Equal(new object[] { 255, 0 }, new[] { h.Output("parts.R")[0], h.Output("parts.R")[159] });
       Assert.Equal(255, h.Output("parts.B")[159]);
       h.Run("menu k 80px x 60px");
-      Until(h, () => (int)h.Output("parts.Rx")[0] == 80);
+      Definition.Until(h, () => (int)h.Output("parts.Rx")[0] == 80);
       // Brought back after a delete, it takes frames again (more than the one it may have left).
       Undelete(h, "k", "wire k.B parts.Bmp");
       h.Run("menu k 160px x 120px");
-      Until(h, () => (int)h.Output("parts.Rx")[0] == 160);
+      Definition.Until(h, () => (int)h.Output("parts.Rx")[0] == 160);
       h.Run("menu k 80px x 60px");
-      Until(h, () => (int)h.Output("parts.Rx")[0] == 80);
+      Definition.Until(h, () => (int)h.Output("parts.Rx")[0] == 80);
       // The pause button stops the stream re-solving itself.
       h.Run("click k 215 155");
       Thread.Sleep(60);
@@ -88,14 +77,14 @@ namespace Tests
     public void KinectV1DepthStream()
     {
       Host h = Stream("Kinect V1 Depth Stream", "set k.C false");
-      Until(h, () => (int)h.Output("parts.Rx")[0] > 0);
+      Definition.Until(h, () => (int)h.Output("parts.Rx")[0] > 0);
       // Grey is the inverted depth: 1600 mm gives ~100 = 155.
       Assert.Equal(new object[] { 155, 205 }, new[] { h.Output("parts.G")[0], h.Output("parts.G")[159] });
       Undelete(h, "k", "wire k.B parts.Bmp");
       h.Run("set k.C true");
-      Until(h, () => h.Output("parts.G").Count > 0 && (int)h.Output("parts.G")[0] != 155);
+      Definition.Until(h, () => h.Output("parts.G").Count > 0 && (int)h.Output("parts.G")[0] != 155);
       h.Run("set k.C false");
-      Until(h, () => h.Output("parts.G").Count > 0 && (int)h.Output("parts.G")[0] == 155);
+      Definition.Until(h, () => h.Output("parts.G").Count > 0 && (int)h.Output("parts.G")[0] == 155);
       h.Run("render " + Path.GetTempFileName() + ".png");
     }
 
@@ -103,7 +92,7 @@ namespace Tests
     private static Host Points(string component, string input = "k.B")
     {
       Host h = Definition.Run("add k Kinect V1 Depth Stream", "add p " + component, "wire " + input + " p.Bmp", "solve");
-      Until(h, () => h.Output("p.Pt").Count > 0);
+      Definition.Until(h, () => h.Output("p.Pt").Count > 0);
       h.Run("solve 1 1");
       return h;
     }
@@ -142,12 +131,12 @@ namespace Tests
     public void KinectV2VideoStream()
     {
       Host h = Stream("Kinect V2 Video Stream");
-      Until(h, () => h.Output("parts.R").Count > 0 && (int)h.Output("parts.R")[10] == 255);
+      Definition.Until(h, () => h.Output("parts.R").Count > 0 && (int)h.Output("parts.R")[10] == 255);
       Assert.Equal(new object[] { 384 }, h.Output("parts.Rx"));
       Assert.Equal(255, h.Output("parts.B")[370]);
       // Depth, at half resolution: 1600 mm is grey 185 over the sensor's 500 to 4500 mm.
       h.Run("menu k Depth");
-      Until(h, () => h.Output("parts.R").Count > 0 && (int)h.Output("parts.Rx")[0] == 256 && (int)h.Output("parts.R")[10] == 185);
+      Definition.Until(h, () => h.Output("parts.R").Count > 0 && (int)h.Output("parts.Rx")[0] == 256 && (int)h.Output("parts.R")[10] == 185);
       h.Run("render " + Path.GetTempFileName() + ".png");
       // Deleted, brought back and deleted again beside a mesh, it leaves the sensor open.
       h.Run("add m Kinect V2 Mesh Reconstruction");
@@ -161,7 +150,7 @@ namespace Tests
     public void KinectV2MeshReconstruction()
     {
       Host h = Definition.Run("add m Kinect V2 Mesh Reconstruction", "solve");
-      Until(h, () => h.Output("m.M").Count > 0 && h.Output("m.M")[0] != null);
+      Definition.Until(h, () => h.Output("m.M").Count > 0 && h.Output("m.M")[0] != null);
       Mesh mesh = (Mesh)h.Output("m.M")[0];
       Assert.Equal(512 * 424, mesh.Vertices.Count);
       // Vertex 0 is the top-left depth pixel, 1.6 m away; its colour comes from the colour frame.
